@@ -1,0 +1,10 @@
+namespace VELNENIX
+{
+    public interface IVersionNumber
+    {
+        /// <summary>
+        /// Returns the app version as a string.
+        /// </summary>
+        string GetVersionNumber();
+    }
+}
