@@ -5,7 +5,6 @@ using ElmeVik.ApiService;
 using Xamarin.Forms;
 using XLabs.Forms;
 using XLabs.Ioc;
-using XLabs.Platform.Services.Email;
 
 namespace VELNENIX
 {

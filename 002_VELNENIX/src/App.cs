@@ -1,10 +1,12 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+[assembly: XamlCompilation(XamlCompilationOptions.Compile)]
 
 namespace VELNENIX
 {
     using System;
     using Acr.UserDialogs;
-    using ApiService.Models.ResponseModels;
 
     public partial class App : Application
     {
@@ -282,6 +284,7 @@ namespace VELNENIX
         public void SaveDeviceToken(string deviceToken)
         {
             _DeviceToken = deviceToken;
+            Keys.DeviceToken = deviceToken;
         }
 
         protected override  void OnResume ()

@@ -1,10 +1,8 @@
 using System;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using XLabs.Forms.Mvvm;
 using ElmeVik.ApiService;
 using XLabs.Ioc;
-using XLabs.Platform.Services.Geolocation;
 using Xamarin.Forms;
 using Xamarin;
 using Plugin.Connectivity.Abstractions;

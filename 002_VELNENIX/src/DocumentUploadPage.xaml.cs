@@ -104,7 +104,7 @@ namespace VELNENIX{
 			// shown as completed with a grey camera.
 			foreach(ApiService.JourneyAction completedAction in ViewModel.JourneyDetail.CompletedActions)
 			{
-				if(completedAction.ActionType == (int)ActionTypesEnum.PhotographDocuments)
+				if(completedAction.ActionType == (int)ApiService.JourneyActionType.DocumentImageUpload)
 				{
 					ApiService.JourneyAction match = ViewModel.JourneyDetail.Actions.Where(a => a.AdditionalInfo == completedAction.AdditionalInfo).FirstOrDefault();
 
@@ -173,7 +173,7 @@ namespace VELNENIX{
 			foreach (ApiService.JourneyAction journeyAction in ViewModel.JourneyDetail.Actions)
 			{
 				//Check if the upload matches an image that has already been taken
-				if (journeyAction.ActionType == (int)ActionTypesEnum.PhotographDocuments && ViewModel.JourneyDetail.CompletedActions.Where(a => a.AdditionalInfo == journeyAction.AdditionalInfo).FirstOrDefault() == null)
+				if (journeyAction.ActionType == (int)ApiService.JourneyActionType.DocumentImageUpload && ViewModel.JourneyDetail.CompletedActions.Where(a => a.AdditionalInfo == journeyAction.AdditionalInfo).FirstOrDefault() == null)
 				{
 					StackLayout UploadItemLayout = new StackLayout {
 						Orientation = StackOrientation.Horizontal,
@@ -302,10 +302,10 @@ namespace VELNENIX{
 
 			// The title depends on whether any photograph action is still open; completed-only
 			// journeys fall through to the "already uploaded" text.
-			if (ViewModel.JourneyDetail.Actions.Where(j => j.ActionType == (int)ActionTypesEnum.PhotographDocuments).Count() > 0){
+			if (ViewModel.JourneyDetail.Actions.Where(j => j.ActionType == (int)ApiService.JourneyActionType.DocumentImageUpload).Count() > 0){
 				lblTitle.Text = "Please Photograph Your Documents";
 
-				foreach (ApiService.JourneyAction uploadAction in ViewModel.JourneyDetail.Actions.Where(j => j.ActionType == (int)ActionTypesEnum.PhotographDocuments))
+				foreach (ApiService.JourneyAction uploadAction in ViewModel.JourneyDetail.Actions.Where(j => j.ActionType == (int)ApiService.JourneyActionType.DocumentImageUpload))
 				{
 					StackLayout UploadActionLayout = new StackLayout
 					{ 

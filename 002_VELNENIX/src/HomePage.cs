@@ -394,7 +394,7 @@ namespace VELNENIX
                 
                 foreach (var bonus in ViewModel.AvailableBonuses)
                 {
-                    if (bonus.Type != BonusType.Pending)
+                    if (bonus.Type != BonusType.ReviewShare)
                     {
                         bonusLayout.Children.Add(BonusInnerLayout(bonus));
                     }
@@ -600,7 +600,7 @@ namespace VELNENIX
 
         /// <summary>
         /// Builds one tappable row per bonus. Any type not handled in the switch returns null, so
-        /// the caller has to filter those types out; Pending is the one it skips.
+        /// the caller has to filter those types out; ReviewShare is the one it skips.
         /// </summary>
         private View BonusInnerLayout(Bonus bonus)
         {

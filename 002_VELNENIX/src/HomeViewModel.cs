@@ -465,7 +465,7 @@ namespace VELNENIX
                         // Cleared so the nested bonus command is not blocked by this command's own
                         // busy flag.
                         IsBusy = false;
-                        await ExecutableApplyBonusCommand(BonusType.Tweet);
+                        await ExecutableApplyBonusCommand(BonusType.TwitterShare);
                     }
                     else
                     {

@@ -3,11 +3,8 @@ using System.Linq;
 
 using Xamarin.Forms;
 
-using ApiService.Common.Logs;
-
 using XLabs.Ioc;
 using XLabs.Platform.Device;
-using XLabs.Platform.Services.Geolocation;
 
 namespace VELNENIX
 {

@@ -629,13 +629,13 @@ namespace VELNENIX
       stackLayout.Children.Add(trackingRewards2);
       rewardsLayout.Children.Add(stackLayout);
 
-      // A null or empty list shows the all-earned message. LifeTimeSpend bonuses never get a row,
+      // A null or empty list shows the all-earned message. ReviewShare bonuses never get a row,
       // so a list holding only those shows neither rows nor the message.
       if (ViewModel.AvailableBonuses != null && ViewModel.AvailableBonuses.Count > 0)
       {
         foreach (Bonus bonus in ViewModel.AvailableBonuses)
         {
-          if (bonus.Type != BonusType.LifeTimeSpend)
+          if (bonus.Type != BonusType.ReviewShare)
           {
             rewardsLayout.Children.Add(BonusInnerLayout(bonus));
           }

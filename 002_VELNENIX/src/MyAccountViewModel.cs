@@ -253,7 +253,7 @@ namespace VELNENIX
                         // IsBusy is cleared because ExecutableApplyBonusCommand returns without
                         // doing anything while IsBusy is true.
                         IsBusy = false;
-                        await ExecutableApplyBonusCommand(BonusType.FacebookPost, false);
+                        await ExecutableApplyBonusCommand(BonusType.FacebookShare, false);
                     }
                     else
                         DialogService.ShowError(Strings.FacebookPostError);

@@ -153,8 +153,8 @@ namespace VELNENIX
                     // "img_passport" becomes "passport".
                     d.DocumentName = u.ID.Replace("img_", "");
                     d.Image = u.ImageBase64;
-                    // Every image is sent as JPG, whatever format it was captured in.
-                    d.ImageFormat = FileFormatType.JPG;
+                    // Every image is sent as JPEG, whatever format it was captured in.
+                    d.ImageFormat = FileFormatType.JPEG;
 
                     docs.Add(d);
                 }

@@ -7,6 +7,7 @@ using Plugin.Settings;
 using System.Net.Http;
 using System.Linq;
 using XLabs.Forms.Controls;
+using CheckBox = XLabs.Forms.Controls.CheckBox;
 using XLabs.Ioc;
 using XLabs.Platform.Device;
 using System.Collections.Generic;
@@ -29,8 +30,9 @@ namespace VELNENIX
             Settings.ActivePage = CurrentPageEnum.Undefined;
 
             // BindingContext is set before InitializeComponent so the XAML bindings for
-            // DisplayName and Description resolve against this view model. SetUpStarRatings must
-            // run after InitializeComponent because it looks up the named star images.
+            // DisplayName, Title, ProblemDescription and Description resolve against this view
+            // model. SetUpStarRatings must run after InitializeComponent because it looks up the
+            // named star images.
             this.BindingContext = new ReviewViewModel(journeyID);
             InitializeComponent();
             _showTitle = showTitle;
@@ -186,7 +188,7 @@ namespace VELNENIX
             // Both the Facebook and Twitter rows offer the points of the Review bonus. If the
             // server has no Review bonus, the share screen is skipped and the page closes straight
             // away.
-            var fbBonus = ViewModel.AvailableBonuses.Where(b => b.Type == BonusType.Review).FirstOrDefault();
+            var fbBonus = ViewModel.AvailableBonuses.Where(b => b.Type == BonusType.ReviewShare).FirstOrDefault();
 
             if (fbBonus == null)
             {
@@ -214,8 +216,8 @@ namespace VELNENIX
 
             sl.Children.Add(topLayout);
             sl.Children.Add(new Label { Text = Strings.ReviewSubmittedDescription });
-            sl.Children.Add(BonusInnerLayout(BonusType.Facebook, fbBonus.Points));
-            sl.Children.Add(BonusInnerLayout(BonusType.Twitter, fbBonus.Points));
+            sl.Children.Add(BonusInnerLayout(BonusType.FacebookShare, fbBonus.Points));
+            sl.Children.Add(BonusInnerLayout(BonusType.TwitterShare, fbBonus.Points));
 
             sv.Content = sl;
 
@@ -271,7 +273,7 @@ namespace VELNENIX
 
             switch (bonus)
             {
-                case BonusType.Facebook:
+                case BonusType.FacebookShare:
                     VELNENIXBoldLabel fbLabel = new VELNENIXBoldLabel
                     {
                         Text = Strings.FacebookShare,
@@ -312,12 +314,12 @@ namespace VELNENIX
                     var tapGestureFB = new TapGestureRecognizer();
                     tapGestureFB.Tapped += async (object sender, EventArgs e) =>
                     {
-                        await ApplyBonus(BonusType.Facebook);
+                        await ApplyBonus(BonusType.FacebookShare);
                     };
                     mainLayout.GestureRecognizers.Add(tapGestureFB);
                     return mainLayout;
 
-                case BonusType.Twitter:
+                case BonusType.TwitterShare:
                     VELNENIXBoldLabel twitterLabel = new VELNENIXBoldLabel
                     {
                         Text = Strings.TwitterShare,
@@ -354,7 +356,7 @@ namespace VELNENIX
                     var tapGestureTwitter = new TapGestureRecognizer();
                     tapGestureTwitter.Tapped += async (object sender, EventArgs e) =>
                     {
-                        await ApplyBonus(BonusType.Twitter);
+                        await ApplyBonus(BonusType.TwitterShare);
                     };
                     mainLayout.GestureRecognizers.Add(tapGestureTwitter);
                     return mainLayout;
@@ -370,7 +372,7 @@ namespace VELNENIX
             // the flag again.
             if (popUpShowing) return;
 
-            if (bonusType == BonusType.Facebook)
+            if (bonusType == BonusType.FacebookShare)
             {
                 var accountFound = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Facebook" + Settings.UserEmail);
 
@@ -414,7 +416,7 @@ namespace VELNENIX
                     }
                 }
             }
-            else if (bonusType == BonusType.Twitter)
+            else if (bonusType == BonusType.TwitterShare)
             {
                 var accountFound = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Twitter" + Settings.UserEmail);
 

@@ -462,7 +462,7 @@ namespace VELNENIX
                         // ExecutableApplyBonusCommand returns straight away while IsBusy is set.
                         // The flag must be cleared here, or the bonus would never be applied.
                         this.IsBusy = false;
-                        await ExecutableApplyBonusCommand(ElmeVik.ApiService.BonusType.Review);
+                        await ExecutableApplyBonusCommand(ElmeVik.ApiService.BonusType.ReviewShare);
 
                     }
                     else
@@ -752,7 +752,7 @@ namespace VELNENIX
                         // The flag must be cleared here, or the Facebook bonus would never be
                         // applied.
                         this.IsBusy = false;
-                        await ExecutableApplyBonusCommand(ElmeVik.ApiService.BonusType.Facebook, false);
+                        await ExecutableApplyBonusCommand(ElmeVik.ApiService.BonusType.FacebookShare, false);
 
                     }
                     else

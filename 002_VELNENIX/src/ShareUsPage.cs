@@ -407,14 +407,14 @@ namespace VELNENIX
 			outerLayout.Children.Add(titleLayout);
 
 			// A null or empty bonus list shows the "all earned" message. A list holding only
-			// SpecialOffer bonuses shows just the title, with no rows and no message.
+			// ReviewShare bonuses shows just the title, with no rows and no message.
 			if (ViewModel.AvailableBonuses != null && ViewModel.AvailableBonuses.Count > 0)
 			{
 				foreach (var bonus in ViewModel.AvailableBonuses)
 				{
-					// SpecialOffer bonuses are not listed here. BonusInnerLayout would return null
+					// ReviewShare bonuses are not listed here. BonusInnerLayout would return null
 					// for them.
-					if (bonus.Type != ElmeVik.ApiService.BonusType.SpecialOffer)
+					if (bonus.Type != ElmeVik.ApiService.BonusType.ReviewShare)
 					{
 						outerLayout.Children.Add(BonusInnerLayout(bonus));
 					}

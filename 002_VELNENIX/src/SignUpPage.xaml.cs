@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using XLabs.Forms.Controls;
+using CheckBox = XLabs.Forms.Controls.CheckBox;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,0 +1,6 @@
+namespace VELNENIX
+{
+	public class VELNENIXCheckBox : XLabs.Forms.Controls.CheckBox
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace VELNENIX
+{
+	public class VELNENIXLabel : Label
+	{
+	}
+}

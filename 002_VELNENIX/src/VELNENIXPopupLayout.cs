@@ -1,0 +1,6 @@
+namespace VELNENIX
+{
+	public class VELNENIXPopupLayout : XLabs.Forms.Controls.PopupLayout
+	{
+	}
+}
