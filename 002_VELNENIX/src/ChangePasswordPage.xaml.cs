@@ -109,8 +109,10 @@ namespace VELNENIX
 
     private async Task<UpdateAccountResponse> ChangePassword()
     {
-      // Only the password is set on the new account object before it is sent.
+      // The current name and email go with the new password, so only the password counts as changed.
       var account = new Account();
+      account.FullName = accService.Account.FullName;
+      account.Email = accService.Account.Email;
       account.Password = NewPassword;
       return await accService.UpdateAccount(account, true);
     }
