@@ -704,9 +704,8 @@ namespace VELNENIX
             if (!popUpShowing) {
                 if (bonusType == ElmeVik.ApiService.BonusType.FacebookLike || bonusType == ElmeVik.ApiService.BonusType.FacebookShare)
                 {
-                    // The stored-credential key for Facebook includes the user's email, so
-                    // credentials are looked up per user. The Twitter key below does not include
-                    // the email.
+                    // The stored-credential keys include the user's email, so credentials are
+                    // looked up per user.
                     var resultCredentials = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Facebook" + Settings.UserEmail);
 
                     if (App.FacebookAccount == null || !resultCredentials)
@@ -746,7 +745,7 @@ namespace VELNENIX
                 }
                 else if (bonusType == ElmeVik.ApiService.BonusType.TwitterFollow || bonusType == ElmeVik.ApiService.BonusType.TwitterShare)
                 {
-                    var resultCredentials = !DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Twitter");
+                    var resultCredentials = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Twitter" + Settings.UserEmail);
 
                     if (App.TwitterAccount == null || !resultCredentials)
                     {
