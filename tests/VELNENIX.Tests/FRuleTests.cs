@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Threading.Tasks;
-using Acr.UserDialogs;
 using ElmeVik.ApiService;
 using Xunit;
 
@@ -15,26 +14,6 @@ namespace VELNENIX.Tests
     public class SignInAndAccountRuleTests
     {
         public SignInAndAccountRuleTests() => InProcess.Init();
-
-        /// <summary>The dialogs a command shows, recorded in place of the text screen's for the time of the command.</summary>
-        sealed class Dialogs : IUserDialogs
-        {
-            public readonly List<string> Shown = new List<string>();
-            public void ShowLoading(string title) => Shown.Add("[loading] " + title);
-            public void HideLoading() => Shown.Add("[loading done]");
-            public void ShowSuccess(string message) => Shown.Add("[success] " + message);
-            public void ShowError(string message) => Shown.Add("[error] " + message);
-        }
-
-        static async Task<List<string>> Shown(Func<Task> command)
-        {
-            var dialogs = new Dialogs();
-            var before = UserDialogs.Instance;
-            UserDialogs.Instance = dialogs;
-            try { await command(); }
-            finally { UserDialogs.Instance = before; }
-            return dialogs.Shown;
-        }
 
         /// <summary>Records UpdateAccount's arguments and answers Successful.</summary>
         sealed class WebAccount : IWebAccount
@@ -85,7 +64,7 @@ namespace VELNENIX.Tests
             {
                 var model = new RegisterViewModel { FullName = c.name, Email = c.email, Password = c.password, ConfirmPassword = c.confirm, ReasonForUsingUsID = c.reason };
                 bool registered = true;
-                Assert.Equal(new[] { "[error] " + c.message }, await Shown(async () => registered = await model.ExecuteRegisterUserCommand()));
+                Assert.Equal(new[] { "[error] " + c.message }, await InProcess.Shown(async () => registered = await model.ExecuteRegisterUserCommand()));
                 Assert.False(registered);
             }
         }
@@ -97,7 +76,7 @@ namespace VELNENIX.Tests
                                                                ("jane.traveller@example.com", "", "Blank Password") })
             {
                 var model = new SignInViewModel { Email = email, Password = password };
-                Assert.Equal(new[] { "[error] " + message }, await Shown(model.ExecuteSignInUserCommand));
+                Assert.Equal(new[] { "[error] " + message }, await InProcess.Shown(model.ExecuteSignInUserCommand));
             }
         }
 
@@ -110,7 +89,7 @@ namespace VELNENIX.Tests
                                                                  (long63, long63 + "x", "Passwords don't match") })
             {
                 var model = new ChangePasswordViewModel { NewPassword = password, ConfirmPassword = confirm };
-                Assert.Equal(new[] { "[error] " + message }, await Shown(model.ExecutableSavePasswordUserCommand));
+                Assert.Equal(new[] { "[error] " + message }, await InProcess.Shown(model.ExecutableSavePasswordUserCommand));
             }
 
             var accounts = AccountService.Instance;
@@ -122,7 +101,7 @@ namespace VELNENIX.Tests
                 accounts.Account = Sam();
                 var model = new ChangePasswordViewModel { NewPassword = "fives", ConfirmPassword = "fives" };
                 Assert.Equal(new[] { "[loading] Updating User Details", "[loading done]", "[success] Password Updated" },
-                             await Shown(model.ExecutableSavePasswordUserCommand));
+                             await InProcess.Shown(model.ExecutableSavePasswordUserCommand));
                 Assert.Equal((false, "sam@example.com", false, "Sam Newman", true, "fives"), Assert.Single(web.Updates));
                 Assert.Equal(("Sam Newman", "sam@example.com"), (accounts.Account.FullName, accounts.Account.Email));
             }

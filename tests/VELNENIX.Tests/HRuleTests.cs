@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Threading.Tasks;
-using Acr.UserDialogs;
 using ElmeVik.ApiService;
 using Xunit;
 
@@ -15,26 +14,6 @@ namespace VELNENIX.Tests
     public class RewardRuleTests
     {
         public RewardRuleTests() => InProcess.Init();
-
-        sealed class Dialogs : IUserDialogs
-        {
-            public readonly List<string> Shown = new List<string>();
-            public void ShowLoading(string title) => Shown.Add("[loading] " + title);
-            public void HideLoading() => Shown.Add("[loading done]");
-            public void ShowSuccess(string message) => Shown.Add("[success] " + message);
-            public void ShowError(string message) => Shown.Add("[error] " + message);
-        }
-
-        /// <summary>The dialogs the command shows.</summary>
-        static async Task<List<string>> Shown(Func<Task> command)
-        {
-            var dialogs = new Dialogs();
-            var before = UserDialogs.Instance;
-            UserDialogs.Instance = dialogs;
-            try { await command(); }
-            finally { UserDialogs.Instance = before; }
-            return dialogs.Shown;
-        }
 
         /// <summary>Starts a server and signs <paramref name="email"/> in through AccountService.</summary>
         static async Task<ElmeVikApi.Server> SignedIn(string email, string password)
@@ -56,7 +35,7 @@ namespace VELNENIX.Tests
             await using var server = await SignedIn("jane.traveller@example.com", "secret123");
 
             // Facebook refuses a post without an access token.
-            var shown = await Shown(() => new ShareUsViewModel().ExecuteFacebookPost("", "text", "https://link.example/"));
+            var shown = await InProcess.Shown(() => new ShareUsViewModel().ExecuteFacebookPost("", "text", "https://link.example/"));
             Assert.Equal(new[] { "[success] " + Strings.SharingMessage, "[error] " + Strings.FacebookPostError }, shown);
 
             // Twitter refuses a follow or tweet from an account without its OAuth token.
@@ -66,9 +45,9 @@ namespace VELNENIX.Tests
             twitterAccount.SetValue(null, new TwitterAccount { Status = "success", ConsumerKey = "key", ConsumerSecret = "secret" });
             try
             {
-                shown = await Shown(() => new MyAccountViewModel().ExecuteTwitterFollow());
+                shown = await InProcess.Shown(() => new MyAccountViewModel().ExecuteTwitterFollow());
                 Assert.Equal(new[] { "[success] " + Strings.FollowMessage, "[error] " + Strings.FollowError }, shown);
-                shown = await Shown(() => new HomeViewModel().ExecuteTwitterShare("tweet"));
+                shown = await InProcess.Shown(() => new HomeViewModel().ExecuteTwitterShare("tweet"));
                 Assert.Equal(new[] { "[success] " + Strings.SharingMessage, "[error] " + Strings.TweetError }, shown);
             }
             finally { twitterAccount.SetValue(null, before); }
