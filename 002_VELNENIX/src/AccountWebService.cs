@@ -360,7 +360,7 @@ namespace VELNENIX
 
 
 					bool res = false;
-					await (new FacebookClient(App.FacebookToken)).PostTaskAsync("me/feed", new 
+					await (new FacebookClient(token)).PostTaskAsync("me/feed", new 
 						{ 
 							message = reviewText + Strings.FacebookShareText, 
 							link = "https://www.luggageshipper.example/"

@@ -355,7 +355,8 @@ namespace VELNENIX
 
 
 		/// <summary>
-		/// Drops the built view tree and the tracking items when the page leaves the screen. The
+		/// Drops the tracking items when the page leaves the screen. The built view tree is kept,
+		/// so an order swiped or navigated back to still shows (Android has no rebuild then); the
 		/// page is only rebuilt on a later appearance once IsNotFirst has been cleared.
 		/// </summary>
 		public void OnDisappearing(object sender, System.EventArgs e)
@@ -365,8 +366,6 @@ namespace VELNENIX
             System.GC.Collect(0);
 
             ViewModel.TrackingItems = null;
-
-            Content = null;
         }
 
 		private async Task SetupUserInterface()
@@ -894,7 +893,7 @@ namespace VELNENIX
                     Keys.CallToActionAffected = true;
                     Settings.HomePopUpShown = true;
                     Settings.OrderRef = Title;
-                    Navigation.PushModalAsync(new RateUsPage(ViewModel.CurrentOrder.JourneyId, true));
+                    Navigation.PushModalAsync(new NavigationPage(new RateUsPage(ViewModel.CurrentOrder.JourneyId, true)));
                 };
 
                 layout.Children.Add(button);

@@ -882,7 +882,7 @@ namespace VELNENIX
 		protected override void OnCurrentPageChanged()
         {
             base.OnCurrentPageChanged();
-            if (!IsFirst && ViewModel.CurrentOrders != null)
+            if (!IsFirst && ViewModel.CurrentOrders != null && CurrentPage != null)
             {
                 List<JourneyDetail> journeys = ViewModel.CurrentOrders.ToList();
                 if (journeys.Count != 1 && !Settings.HomePopUpShown)

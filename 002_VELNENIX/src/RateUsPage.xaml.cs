@@ -192,9 +192,9 @@ namespace VELNENIX
 
             if (fbBonus == null)
             {
-                // Closes the page the same way it was opened: modally when HomePopUpShown is set,
-                // otherwise by a normal pop.
-                if (Settings.HomePopUpShown)
+                // Closes the page the same way it was opened: modally when shown with its title
+                // row (from My Bags), otherwise by a normal pop (from Order History).
+                if (_showTitle)
                     await this.Navigation.PopModalAsync();
                 else
                     await this.Navigation.PopAsync();
@@ -538,7 +538,7 @@ namespace VELNENIX
                 else
                     await ViewModel.ExecuteReviewShare("", additionalText.Text);
 
-                if (Settings.HomePopUpShown)
+                if (_showTitle)
                     await Navigation.PopModalAsync();
                 else
                     await Navigation.PopAsync();
