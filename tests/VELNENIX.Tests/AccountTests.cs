@@ -11,7 +11,7 @@ namespace VELNENIX.Tests
         public async Task My_Account_shows_the_server_s_details_and_Edit_Details_saves_new_ones()
         {
             await using var server = await Head.StartServerAsync();
-            await using var head = await OnboardingTests.StartSignedIn(server, "iOS", "sam.newman@example.com", "password1");
+            await using var head = await Head.StartSignedIn(server, "iOS", "sam.newman@example.com", "password1");
             head.Send("tab 4");
             var screen = await head.WaitForScreen("label: Sam Newman");
             Assert.Contains("label: e: sam.newman@example.com", screen);
@@ -37,7 +37,7 @@ namespace VELNENIX.Tests
         public async Task Change_password_sets_the_new_password_and_keeps_the_name_and_email()
         {
             await using var server = await Head.StartServerAsync();
-            await using var head = await OnboardingTests.StartSignedIn(server, "Android", "sam.newman@example.com", "password1");
+            await using var head = await Head.StartSignedIn(server, "Android", "sam.newman@example.com", "password1");
             head.Send("tap My Account");
             await head.WaitForScreen("label: Sam Newman");
             head.Send("tap Edit Details");

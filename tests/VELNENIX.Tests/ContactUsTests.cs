@@ -13,7 +13,7 @@ namespace VELNENIX.Tests
         public async Task Contact_Us_lists_each_number_of_the_current_orders_once_and_tapping_one_dials_it()
         {
             await using var server = await Head.StartServerAsync();
-            await using var head = await RewardsTests.SignIn(server, "iOS", "jane.traveller@example.com", "secret123");
+            await using var head = await Head.StartSignedIn(server, "iOS", "jane.traveller@example.com", "secret123");
             string[] numbers;
             lock (server.Store)
                 numbers = server.Store.FindByEmail("jane.traveller@example.com").CurrentJourneys
@@ -33,7 +33,7 @@ namespace VELNENIX.Tests
         public async Task Without_orders_Contact_Us_shows_the_GB_number_and_Email_us_opens_mail()
         {
             await using var server = await Head.StartServerAsync();
-            await using var head = await RewardsTests.SignIn(server, "Android", "sam.newman@example.com", "password1");
+            await using var head = await Head.StartSignedIn(server, "Android", "sam.newman@example.com", "password1");
 
             head.Send("menu");
             head.Send("tap Contact Us");

@@ -83,6 +83,32 @@ namespace VELNENIX.Tests
             return head;
         }
 
+        /// <summary>
+        /// Starts the head and signs in on the Sign In page as a user does; returns once a screen with
+        /// <paramref name="ready"/> shows (default: the main UI, the side menu's or the tabs' My Bags).
+        /// </summary>
+        public static async Task<Head> StartSignedIn(ElmeVikApi.Server server, string platform, string email, string password,
+                                                     string ready = null, IDictionary<string, string> settings = null)
+        {
+            var head = Start(server, platform, settings: settings);
+            try
+            {
+                await head.WaitForScreen("LandingPage", 60);
+                head.Send("tap Sign In");
+                await head.WaitForScreen("SignInPage");
+                head.Send("type emailEntry " + email);
+                head.Send("type passwordEntry " + password);
+                head.Send("tap Sign In");
+                await head.WaitForScreen(ready ?? (platform == "iOS" ? "TabbedPage" : "MasterDetail") + " > NavigationPage > HomePage", 60);
+                return head;
+            }
+            catch
+            {
+                await head.DisposeAsync();
+                throw;
+            }
+        }
+
         /// <summary>Types one screen command (tap, type, pick, tab, menu, back, yes, no, resume, quit).</summary>
         public void Send(string command)
         {

@@ -15,28 +15,10 @@ namespace VELNENIX.Tests
         public const string Jane = "jane.traveller@example.com";
 
         /// <summary>A fresh head on <paramref name="platform"/>, signed in, once a screen with <paramref name="ready"/> shows.</summary>
-        public static async Task<Head> SignIn(ElmeVikApi.Server server, string platform, string ready = "button: Pay Now",
-                                              string email = Jane, string password = "secret123",
-                                              IDictionary<string, string> settings = null)
-        {
-            var head = Head.Start(server, platform, settings: settings);
-            try
-            {
-                await head.WaitForScreen("LandingPage", 60);
-                head.Send("tap Sign In");
-                await head.WaitForScreen("SignInPage");
-                head.Send("type emailEntry " + email);
-                head.Send("type passwordEntry " + password);
-                head.Send("tap Sign In");
-                await head.WaitForScreen(ready, 60);
-                return head;
-            }
-            catch
-            {
-                await head.DisposeAsync();
-                throw;
-            }
-        }
+        public static Task<Head> SignIn(ElmeVikApi.Server server, string platform, string ready = "button: Pay Now",
+                                       string email = Jane, string password = "secret123",
+                                       IDictionary<string, string> settings = null) =>
+            Head.StartSignedIn(server, platform, email, password, ready, settings);
 
         /// <summary>Sends each command in turn.</summary>
         public static void Send(this Head head, params string[] commands)

@@ -9,20 +9,6 @@ namespace VELNENIX.Tests
 {
     public class OnboardingTests
     {
-        /// <summary>Starts the app with a new data folder and signs in on the Sign In page; returns once the main UI shows.</summary>
-        internal static async Task<Head> StartSignedIn(ElmeVikApi.Server server, string platform, string email, string password)
-        {
-            var head = Head.Start(server, platform);
-            await head.WaitForScreen("LandingPage");
-            head.Send("tap Sign In");
-            await head.WaitForScreen("SignInPage");
-            head.Send("type emailEntry " + email);
-            head.Send("type passwordEntry " + password);
-            head.Send("tap Sign In");
-            await head.WaitForScreen(platform == "iOS" ? "page: TabbedPage > NavigationPage > HomePage" : "page: MasterDetail > NavigationPage > HomePage");
-            return head;
-        }
-
         [Fact]
         public async Task Sign_in_refuses_a_blank_email_and_a_wrong_password_then_opens_the_account_s_orders()
         {

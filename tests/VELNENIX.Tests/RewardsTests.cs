@@ -9,26 +9,12 @@ namespace VELNENIX.Tests
 {
     public class RewardsTests
     {
-        /// <summary>Starts the head on <paramref name="platform"/> and signs in; returns once the main UI shows.</summary>
-        internal static async Task<Head> SignIn(ElmeVikApi.Server server, string platform, string email, string password)
-        {
-            var head = Head.Start(server, platform);
-            await head.WaitForScreen("LandingPage");
-            head.Send("tap Sign In");
-            await head.WaitForScreen("SignInPage");
-            head.Send("type emailEntry " + email);
-            head.Send("type passwordEntry " + password);
-            head.Send("tap Sign In");
-            await head.WaitForScreen((platform == "iOS" ? "TabbedPage" : "MasterDetail") + " > NavigationPage > HomePage", 60);
-            return head;
-        }
-
         [Fact]
         public async Task Points_and_bonus_rows_show_on_My_Bags_Share_Us_and_My_Account()
         {
             await using var server = await Head.StartServerAsync();
             // Sam has no orders and 25 points (TwitterFollow).
-            await using var head = await SignIn(server, "Android", "sam.newman@example.com", "password1");
+            await using var head = await Head.StartSignedIn(server, "Android", "sam.newman@example.com", "password1");
 
             var screen = await head.WaitForScreen("label: No Current Orders", 60);
             Assert.Contains("label: 25\nlabel: MY REWARDS\nlabel: You’ve earned 25pts worth ", screen);

@@ -15,7 +15,7 @@ namespace VELNENIX.Tests
         public async Task The_Android_side_menu_opens_each_section_and_the_site_pages()
         {
             await using var server = await Head.StartServerAsync();
-            await using var head = await OnboardingTests.StartSignedIn(server, "Android", Sam, SamPassword);
+            await using var head = await Head.StartSignedIn(server, "Android", Sam, SamPassword);
 
             foreach (var (entry, page) in new[] { ("Share Us", "ShareUsPage"), ("Contact Us", "ContactUsPage"),
                                                   ("My Account", "MyAccountPage"), ("Order History", "OrderHistoryPage"), ("My Bags", "HomePage") })
@@ -40,7 +40,7 @@ namespace VELNENIX.Tests
         public async Task The_iOS_tabs_open_each_section_and_Send_a_Bag_opens_the_quote_then_returns_to_My_Bags()
         {
             await using var server = await Head.StartServerAsync();
-            await using var head = await OnboardingTests.StartSignedIn(server, "iOS", Sam, SamPassword);
+            await using var head = await Head.StartSignedIn(server, "iOS", Sam, SamPassword);
 
             foreach (var (tab, page) in new[] { (1, "ShareUsPage"), (3, "ContactUsPage"), (4, "MyAccountPage") })
             {
@@ -60,7 +60,7 @@ namespace VELNENIX.Tests
         public async Task The_Options_page_behind_the_cog_shows_the_version_and_opens_the_site_help_and_about()
         {
             await using var server = await Head.StartServerAsync();
-            await using var head = await OnboardingTests.StartSignedIn(server, "iOS", Sam, SamPassword);
+            await using var head = await Head.StartSignedIn(server, "iOS", Sam, SamPassword);
             head.Send("tab 1");
             await head.WaitForScreen("toolbar: cog.png");
             head.Send("tap cog.png");
@@ -85,7 +85,7 @@ namespace VELNENIX.Tests
         {
             await using var server = await Head.StartServerAsync();
             string data;
-            await using (var head = await OnboardingTests.StartSignedIn(server, platform, Sam, SamPassword))
+            await using (var head = await Head.StartSignedIn(server, platform, Sam, SamPassword))
             {
                 // Android: the side menu's Log Out; iOS: the Options page behind a tab's cog.
                 if (platform == "iOS")
@@ -120,7 +120,7 @@ namespace VELNENIX.Tests
         public async Task Resuming_on_an_order_s_detail_page_rebuilds_the_main_UI()
         {
             await using var server = await Head.StartServerAsync();
-            await using var head = await OnboardingTests.StartSignedIn(server, "Android", "jane.traveller@example.com", "secret123");
+            await using var head = await Head.StartSignedIn(server, "Android", "jane.traveller@example.com", "secret123");
             await head.WaitForScreen("HomePage > HomeDetailPage");
 
             head.Send("resume");

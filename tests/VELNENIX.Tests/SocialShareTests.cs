@@ -15,7 +15,7 @@ namespace VELNENIX.Tests
         const string Jane = "jane.traveller@example.com", Sam = "sam.newman@example.com";
 
         static Task<Head> SignIn(ElmeVikApi.Server server, string platform, string email) =>
-            RewardsTests.SignIn(server, platform, email, email == Jane ? "secret123" : "password1");
+            Head.StartSignedIn(server, platform, email, email == Jane ? "secret123" : "password1");
 
         static BonusType[] Applied(ElmeVikApi.Server server, string email)
         {
