@@ -132,6 +132,21 @@ namespace VELNENIX.Tests
                 return null;
             }, "a screen with \"" + text + "\"", seconds);
 
+        /// <summary>
+        /// The screen on show now: once the app has settled (it has answered a command that matches nothing),
+        /// the last screen printed, as a screen that has not changed is not printed again.
+        /// </summary>
+        public async Task<string> CurrentScreen(int seconds = 30)
+        {
+            const string probe = "tap ?current screen?";
+            Send(probe);
+            await WaitFor("[?] " + probe, seconds);
+            string last = null;
+            foreach (var screen in Screens(Output))
+                last = screen;
+            return last;
+        }
+
         /// <summary>The screens in <paramref name="text"/>: each from its "=== " line to the next line that is not an element.</summary>
         static IEnumerable<string> Screens(string text)
         {

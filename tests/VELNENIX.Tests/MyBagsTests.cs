@@ -27,21 +27,24 @@ namespace VELNENIX.Tests
                 head.Send(command);
         }
 
-        /// <summary>The first screen printed after <paramref name="marker"/> (since the last Send) that contains <paramref name="text"/>.</summary>
+        /// <summary>
+        /// The screen on show once <paramref name="marker"/> and the "[loading done]" after it have been printed
+        /// since the last Send; it must contain <paramref name="text"/>.
+        /// </summary>
         public static async Task<string> ScreenAfter(this Head head, string marker, string text, int seconds = 30)
         {
-            await head.WaitFor(marker, seconds);
-            for (var clock = Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < seconds; await Task.Delay(100))
+            for (var clock = Stopwatch.StartNew(); ; await Task.Delay(100))
             {
                 var recent = head.Recent;
-                foreach (var chunk in recent.Substring(recent.IndexOf(marker, StringComparison.Ordinal)).Split("\n=== ").Skip(1))
-                {
-                    var screen = "=== " + chunk.Split("\n[")[0];
-                    if (screen.Contains(text, StringComparison.Ordinal))
-                        return screen;
-                }
+                var at = recent.IndexOf(marker, StringComparison.Ordinal);
+                if (at >= 0 && recent.IndexOf("[loading done]", at, StringComparison.Ordinal) >= 0)
+                    break;
+                if (clock.Elapsed.TotalSeconds > seconds)
+                    throw new TimeoutException("No \"[loading done]\" after \"" + marker + "\":\n" + head.Output);
             }
-            throw new TimeoutException("No screen with \"" + text + "\" after \"" + marker + "\":\n" + head.Output);
+            var screen = await head.CurrentScreen(seconds);
+            Assert.Contains(text, screen);
+            return screen;
         }
 
         /// <summary>Asserts that <paramref name="lines"/> are lines of <paramref name="screen"/>, in this order.</summary>
@@ -85,8 +88,8 @@ namespace VELNENIX.Tests
             await head.WaitForScreen("web: https://www.elmevik.example/");
             head.Send("back");
             // My Bags is rebuilt (the action asked for it) and opens again on the order swiped to.
+            await head.WaitFor("[loading] Loading Orders");
             screen = await head.ScreenAfter("[loading] Loading Tracking", "button: Print Labels");
-            Assert.Contains("[loading] Loading Orders", head.Recent);
             GJobs.InOrder(screen, "tab 0: EV-100101", "tab 1: EV-100102 (current)", "tab 2: EV-100103");
         }
 
