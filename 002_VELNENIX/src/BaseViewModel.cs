@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Text.RegularExpressions;
 
 namespace VELNENIX
 {
@@ -13,6 +14,15 @@ namespace VELNENIX
 		{
 			get { return isBusy; }
 			set { isBusy = value; OnPropertyChanged("IsBusy"); }
+		}
+
+		/// <summary>
+		/// The address pattern the forms check an email against, matched case-insensitively over the
+		/// whole string.
+		/// </summary>
+		protected static bool IsValidEmail(string email)
+		{
+			return Regex.IsMatch(email, @"\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\Z", RegexOptions.IgnoreCase);
 		}
 
 		protected void OnPropertyChanged(string propertyName)

@@ -18,11 +18,17 @@ namespace VELNENIX
 		{
 		}
 
-		public async Task<ICollection<JourneySummary>> OrderHistory()
+		/// <summary>JSON, and the signed-in account's token as the Basic user name, as AccountWebService sends them.</summary>
+		static void SetHeaders()
 		{
 			client.DefaultRequestHeaders.Accept.Add (new MediaTypeWithQualityHeaderValue ("application/json"));
 			string creds = Convert.ToBase64String(Encoding.UTF8.GetBytes(AccountService.Instance.AuthenticationToken + ":"));
 			client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", creds );
+		}
+
+		public async Task<ICollection<JourneySummary>> OrderHistory()
+		{
+			SetHeaders();
 
 			HttpResponseMessage response = await client.GetAsync(new Uri(Keys.WebServiceHost + "/order/OrderHistory"));
 
@@ -40,9 +46,7 @@ namespace VELNENIX
 
 		public async Task<ICollection<JourneyDetail>> CurrentOrders()
 		{
-			client.DefaultRequestHeaders.Accept.Add (new MediaTypeWithQualityHeaderValue ("application/json"));
-			string creds = Convert.ToBase64String(Encoding.UTF8.GetBytes(AccountService.Instance.AuthenticationToken + ":"));
-			client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", creds );
+			SetHeaders();
 
 			HttpResponseMessage response = await client.GetAsync(new Uri(Keys.WebServiceHost + "/order/CurrentOrders"));
 
@@ -60,9 +64,7 @@ namespace VELNENIX
 
 		public async Task<ICollection<TrackingItem>> Tracking(int journeyId)
 		{
-			client.DefaultRequestHeaders.Accept.Add (new MediaTypeWithQualityHeaderValue ("application/json"));
-			string creds = Convert.ToBase64String(Encoding.UTF8.GetBytes(AccountService.Instance.AuthenticationToken + ":"));
-			client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", creds );
+			SetHeaders();
 
 			TrackingRequest request = new TrackingRequest();
 			request.JourneyId = journeyId;
@@ -83,9 +85,7 @@ namespace VELNENIX
 
 		public async Task<bool> Review(int journeyId, string displayName, int rateBookingProcess, int rateCustomerServicesStaff, int rateService, int rateValue, bool deliveredOnTime, bool hadProblem, string problemDescription, bool recommendUs, string title, string description)
 		{
-			client.DefaultRequestHeaders.Accept.Add (new MediaTypeWithQualityHeaderValue ("application/json"));
-			string creds = Convert.ToBase64String(Encoding.UTF8.GetBytes(AccountService.Instance.AuthenticationToken + ":"));
-			client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", creds );
+			SetHeaders();
 
 			ReviewRequest request = new ReviewRequest();
 			request.JourneyId = journeyId;
@@ -118,9 +118,7 @@ namespace VELNENIX
 
 		public async Task<bool> UploadDocuments(int journeyId, ICollection<UploadDocument> documents)
 		{
-			client.DefaultRequestHeaders.Accept.Add (new MediaTypeWithQualityHeaderValue ("application/json"));
-			string creds = Convert.ToBase64String(Encoding.UTF8.GetBytes(AccountService.Instance.AuthenticationToken + ":"));
-			client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", creds );
+			SetHeaders();
 
 			UploadDocumentsRequest request = new UploadDocumentsRequest();
 			request.JourneyId = journeyId;

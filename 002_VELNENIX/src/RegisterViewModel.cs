@@ -90,7 +90,7 @@ namespace VELNENIX
                 return Strings.BlankPassword;
 
             // The address pattern is matched case-insensitively and must cover the whole string.
-            if (!Regex.IsMatch(Email, @"\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\Z", RegexOptions.IgnoreCase))
+            if (!IsValidEmail(Email))
                 return Strings.InvalidEmail;
 
             // Accepted email length is 6 to 511 characters.

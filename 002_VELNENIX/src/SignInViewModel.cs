@@ -1,5 +1,4 @@
 using System;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xamarin;
 
@@ -33,7 +32,7 @@ namespace VELNENIX
             if (string.IsNullOrEmpty(Email))
                 return Strings.BlankEmail;
 
-            if (!Regex.IsMatch(Email, @"\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\Z", RegexOptions.IgnoreCase))
+            if (!IsValidEmail(Email))
                 return Strings.InvalidEmail;
 
             if (string.IsNullOrEmpty(Password))
