@@ -236,10 +236,6 @@ namespace Headless
                     node.Keys.Insert(0, OneLine(button.Text));
                     node.Line = "button: " + FirstOf(OneLine(button.Text), name, FileOf(button.ImageSource));
                     break;
-                case ImageButton imageButton:
-                    node.Keys.Add(FileOf(imageButton.Source));
-                    node.Line = "button: " + FirstOf(name, FileOf(imageButton.Source));
-                    break;
                 case Entry entry:
                     node.Keys.Add(entry.Placeholder);
                     node.Line = "entry " + FirstOf(name, entry.Placeholder, "entry") + ": " + (entry.IsPassword ? new string('*', (entry.Text ?? "").Length) : OneLine(entry.Text));
@@ -258,19 +254,13 @@ namespace Headless
                     node.Keys.Insert(0, OneLine(box.DefaultText));
                     node.Line = "checkbox " + FirstOf(name, OneLine(box.DefaultText), "checkbox") + ": " + (box.Checked ? "[x]" : "[ ]") + " " + OneLine(box.DefaultText);
                     break;
-                case CheckBox box:
-                    node.Line = "checkbox " + FirstOf(name, "checkbox") + ": " + (box.IsChecked ? "[x]" : "[ ]");
-                    break;
-                case Switch toggle:
-                    node.Line = "switch " + FirstOf(name, "switch") + ": " + (toggle.IsToggled ? "on" : "off");
-                    break;
                 case Image image:
                     if (!Tappable(image)) return;
                     node.Keys.Add(FileOf(image.Source));
                     node.Line = "image: " + FirstOf(name, FileOf(image.Source), "image");
                     break;
                 case WebView web:
-                    node.Line = "web: " + (web.Source is UrlWebViewSource url ? url.Url : web.Source is HtmlWebViewSource ? "(html)" : "");
+                    node.Line = "web: " + (web.Source is UrlWebViewSource url ? url.Url : "");
                     break;
                 case ListView list:
                     Rows(list, nodes, fields);
@@ -284,56 +274,31 @@ namespace Headless
 
         static void Rows(ListView list, List<Node> nodes, Dictionary<Element, string> fields)
         {
-            if (list.HeaderElement != null)
-                Walk(list.HeaderElement, nodes, fields);
             var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-            if (list.IsGroupingEnabled)
-                for (int g = 0; g < items.Count; g++)
-                {
-                    var group = items.GetGroup(g);
-                    nodes.Add(new Node { Line = "group: " + CellText(group.HeaderContent, nodes, fields, false), Element = group.HeaderContent });
-                    for (int i = 0; i < group.Count; i++)
-                        Row(list, group[i], g, i, nodes, fields);
-                }
-            else
-                for (int i = 0; i < items.Count; i++)
-                    Row(list, items[i], -1, i, nodes, fields);
-            if (list.FooterElement != null)
-                Walk(list.FooterElement, nodes, fields);
+            for (int i = 0; i < items.Count; i++)
+                Row(list, items[i], i, nodes, fields);
         }
 
-        static void Row(ListView list, Cell cell, int group, int index, List<Node> nodes, Dictionary<Element, string> fields)
+        static void Row(ListView list, Cell cell, int index, List<Node> nodes, Dictionary<Element, string> fields)
         {
             var row = new Node { Element = cell };
             nodes.Add(row);
-            var text = CellText(cell, nodes, fields, true);
+            var text = CellText(cell, nodes, fields);
             row.Line = "row: " + text;
             row.Keys.Add(text);
-            row.Tap = () =>
-            {
-                if (group < 0) list.NotifyRowTapped(index, cell);
-                else list.NotifyRowTapped(group, index, cell);
-            };
+            row.Tap = () => list.NotifyRowTapped(index, cell);
         }
 
-        /// <summary>The texts a cell shows, joined by " | ". A view cell's parts are added as unprinted nodes, so they can be tapped.</summary>
-        static string CellText(Cell cell, List<Node> nodes, Dictionary<Element, string> fields, bool addParts)
+        /// <summary>The texts a view cell (the app's only kind) shows, joined by " | ". Its parts are added as unprinted nodes, so they can be tapped.</summary>
+        static string CellText(Cell cell, List<Node> nodes, Dictionary<Element, string> fields)
         {
-            switch (cell)
-            {
-                case null: return "";
-                case TextCell text: return string.Join(" | ", new[] { OneLine(text.Text), OneLine(text.Detail) }.Where(t => t.Length > 0));
-                case EntryCell entry: return OneLine(entry.Label) + ": " + OneLine(entry.Text);
-                case SwitchCell toggle: return OneLine(toggle.Text) + ": " + (toggle.On ? "on" : "off");
-                case ViewCell view when view.View != null:
-                    var parts = new List<Node>();
-                    Walk(view.View, parts, fields);
-                    if (addParts)
-                        foreach (var part in parts)
-                            nodes.Add(new Node { Element = part.Element, Keys = part.Keys, Tap = part.Tap });
-                    return string.Join(" | ", parts.Where(p => p.Line != null).Select(p => p.Line.Substring(p.Line.IndexOf(": ", StringComparison.Ordinal) + 2)).Where(t => t.Length > 0));
-                default: return "";
-            }
+            if (!(cell is ViewCell view) || view.View == null)
+                return "";
+            var parts = new List<Node>();
+            Walk(view.View, parts, fields);
+            foreach (var part in parts)
+                nodes.Add(new Node { Element = part.Element, Keys = part.Keys, Tap = part.Tap });
+            return string.Join(" | ", parts.Where(p => p.Line != null).Select(p => p.Line.Substring(p.Line.IndexOf(": ", StringComparison.Ordinal) + 2)).Where(t => t.Length > 0));
         }
 
         static readonly Dictionary<Type, FieldInfo[]> FieldCache = new Dictionary<Type, FieldInfo[]>();
@@ -502,17 +467,11 @@ namespace Headless
             {
                 switch (e)
                 {
-                    case IButtonController button when e is Button || e is ImageButton:
-                        button.SendClicked();
+                    case Button button:
+                        ((IButtonController)button).SendClicked();
                         return;
                     case XCheckBox box:
                         box.Checked = !box.Checked;
-                        return;
-                    case CheckBox box:
-                        box.IsChecked = !box.IsChecked;
-                        return;
-                    case Switch toggle:
-                        toggle.IsToggled = !toggle.IsToggled;
                         return;
                     case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
                         foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
