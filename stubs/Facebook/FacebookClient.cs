@@ -25,7 +25,7 @@ namespace Facebook
         public string AccessToken { get; }
 
         /// <summary>
-        /// Posts the parameters (an anonymous object's properties, or a dictionary) to the Graph path.
+        /// Posts the parameters (an anonymous object's properties) to the Graph path.
         /// The result is the new object's id, as the Graph answers: a dictionary with "id".
         /// </summary>
         public Task<object> PostTaskAsync(string path, object parameters)
@@ -34,10 +34,7 @@ namespace Facebook
             {
                 if (string.IsNullOrEmpty(AccessToken))
                     throw new UnauthorizedAccessException("Facebook refused the post: no access token");
-                if (string.IsNullOrEmpty(path))
-                    throw new ArgumentException("path is required", nameof(path));
-
-                var values = ReadParameters(parameters);
+                var values = parameters.GetType().GetRuntimeProperties().ToDictionary(p => p.Name, p => p.GetValue(parameters));
                 values.TryGetValue("message", out var message);
                 values.TryGetValue("link", out var link);
                 Headless.Output.Line("[facebook] post " + path + ": message=" + OneLine(message) + " link=" + OneLine(link));
@@ -49,17 +46,6 @@ namespace Facebook
             {
                 return Task.FromException<object>(e);
             }
-        }
-
-        static Dictionary<string, object> ReadParameters(object parameters)
-        {
-            if (parameters == null)
-                return new Dictionary<string, object>();
-            if (parameters is IDictionary<string, object> dictionary)
-                return new Dictionary<string, object>(dictionary);
-            return parameters.GetType().GetRuntimeProperties()
-                .Where(p => p.CanRead && p.GetIndexParameters().Length == 0)
-                .ToDictionary(p => p.Name, p => p.GetValue(parameters));
         }
 
         static string OneLine(object value) =>

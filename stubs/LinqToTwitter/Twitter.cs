@@ -52,7 +52,7 @@ namespace LinqToTwitter
 
         public TwitterContext(IAuthorizer authorizer)
         {
-            this.authorizer = authorizer ?? throw new ArgumentNullException(nameof(authorizer));
+            this.authorizer = authorizer;
         }
 
         public Task<Status> TweetAsync(string status)
@@ -76,8 +76,6 @@ namespace LinqToTwitter
             try
             {
                 CheckCredentials();
-                if (userID == 0)
-                    throw new ArgumentException("userID is required", nameof(userID));
                 Headless.Output.Line("[twitter] follow: " + userID);
                 return Task.FromResult(new User { UserID = userID });
             }
@@ -90,8 +88,6 @@ namespace LinqToTwitter
         void CheckCredentials()
         {
             var store = authorizer.CredentialStore;
-            if (store == null)
-                throw new UnauthorizedAccessException("Twitter refused the request: no credential store");
             if (string.IsNullOrEmpty(store.ConsumerKey))
                 throw new UnauthorizedAccessException("Twitter refused the request: the credential store has no ConsumerKey");
             if (string.IsNullOrEmpty(store.OAuthToken))
