@@ -1,8 +1,9 @@
 // Stands in for the phone platforms' credential store (Xamarin.Auth's AccountStore behind IAccount) and
 // their Facebook and Twitter sign-in renderers, which ran inside LoginPage and TwitterLoginPage. No
 // Facebook or Twitter here: when one of those pages appears, the sign-in succeeds as the user signing in
-// would have it: the credentials are stored, App.Instance gets the account with new tokens, and on iOS the
-// page closes itself (on Android the app's code pops it).
+// would have it: as the page is pushed the account is "processing", then the credentials are stored,
+// App.Instance gets the account with new tokens, and on iOS the page closes itself (on Android the app's
+// code pops it).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,6 +37,15 @@ namespace VELNENIX.Desktop
 
         public static void Watch(App app)
         {
+            // As the sign-in page is pushed, the account is "processing" (as the renderers set it), so the
+            // app's wait holds until the sign-in below ends, even when an earlier account is still in memory.
+            app.DescendantAdded += (sender, e) =>
+            {
+                if (e.Element is LoginPage)
+                    app.SaveFacebookAccount(new FacebookAccount { Status = "processing" });
+                else if (e.Element is TwitterLoginPage)
+                    app.SaveTwitterAccount(new TwitterAccount { Status = "processing" });
+            };
             app.PageAppearing += (sender, page) =>
             {
                 if ((page is LoginPage || page is TwitterLoginPage) && !Done.TryGetValue(page, out _))

@@ -424,9 +424,7 @@ namespace VELNENIX
                 {
                     await this.Navigation.PushAsync(new TwitterLoginPage());
 
-                    // For Twitter, only the arrival of an account object is awaited. Its status is
-                    // not checked for "processing" here.
-                    while (App.TwitterAccount == null)
+                    while (App.TwitterAccount == null || App.TwitterAccount.Status == "processing")
                     {
                         await Task.Delay(25);
                     }

@@ -59,8 +59,8 @@ namespace VELNENIX.Tests
         }
 
         [Theory]
-        [InlineData("Android", "facebook", "Facebook", "Share", "[facebook] post me/feed: message=My Parcelwise (https://www.facebook.com/parcelwise/) Review: Bags arrived in Paris before me. Overall rating: 4/5")]
-        [InlineData("iOS", "twitter", "Twitter", "Tweet", "[twitter] tweet: My parcelwise Review: Bags arrived in Paris before me. Rating: 4/5")]
+        [InlineData("iOS", "facebook", "Facebook", "Share", "[facebook] post me/feed: message=My Parcelwise (https://www.facebook.com/parcelwise/) Review: Bags arrived in Paris before me. Overall rating: 4/5")]
+        [InlineData("Android", "twitter", "Twitter", "Tweet", "[twitter] tweet: My parcelwise Review: Bags arrived in Paris before me. Rating: 4/5")]
         public async Task A_submitted_review_shared_earns_the_ReviewShare_bonus(string platform, string network, string signIn, string share, string post)
         {
             await using var server = await Head.StartServerAsync();

@@ -128,14 +128,16 @@ namespace VELNENIX.Tests
         }
 
         [Theory]
-        [InlineData("Facebook", "Like us now on facebook to earn")]
-        [InlineData("Twitter", "Follow us now on twitter to earn")]
-        public async Task Removing_the_stored_account_forgets_it_and_the_next_share_signs_in_again(string network, string row)
+        [InlineData("iOS", "Facebook", "Like us now on facebook to earn")]
+        [InlineData("iOS", "Twitter", "Follow us now on twitter to earn")]
+        [InlineData("Android", "Facebook", "Like us now on facebook to earn")]
+        [InlineData("Android", "Twitter", "Follow us now on twitter to earn")]
+        public async Task Removing_the_stored_account_forgets_it_and_the_next_share_signs_in_again(string platform, string network, string row)
         {
             await using var server = await Head.StartServerAsync();
-            await using var head = await SignIn(server, "iOS", Jane);
+            await using var head = await SignIn(server, platform, Jane);
             var credentials = Path.Combine(head.DataFolder, "credentials.txt");
-            head.Send("tab 4");
+            head.Send(platform == "iOS" ? "tab 4" : "tap My Account");
             await head.WaitForScreen("label: EARN REWARDS");
             head.Send("tap " + row);
             await head.WaitFor("[sign-in] " + network);
@@ -150,10 +152,12 @@ namespace VELNENIX.Tests
             Assert.DoesNotContain("Remove " + network, screen);
             Assert.DoesNotContain("VELNENIX-" + network, File.ReadAllText(credentials));
 
-            head.Send("tab 1");
+            head.Send(platform == "iOS" ? "tab 1" : "tap Share Us");
             await head.WaitForScreen("label: EARN REWARDS");
             head.Send("tap " + row);
             await head.WaitFor("[sign-in] " + network);
+            Assert.Contains("VELNENIX-" + network + Jane, File.ReadAllText(credentials));
+            await head.WaitForScreen("button: Cancel");
         }
     }
 }
