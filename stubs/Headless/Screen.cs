@@ -238,15 +238,18 @@ namespace Headless
                     break;
                 case Entry entry:
                     node.Keys.Add(entry.Placeholder);
-                    node.Line = "entry " + FirstOf(name, entry.Placeholder, "entry") + ": " + (entry.IsPassword ? new string('*', (entry.Text ?? "").Length) : OneLine(entry.Text));
+                    node.Keys.Add(name = FirstOf(name, entry.Placeholder, "entry"));
+                    node.Line = "entry " + name + ": " + (entry.IsPassword ? new string('*', (entry.Text ?? "").Length) : OneLine(entry.Text));
                     break;
                 case Editor editor:
                     node.Keys.Add(editor.Placeholder);
-                    node.Line = "editor " + FirstOf(name, editor.Placeholder, "editor") + ": " + OneLine(editor.Text);
+                    node.Keys.Add(name = FirstOf(name, editor.Placeholder, "editor"));
+                    node.Line = "editor " + name + ": " + OneLine(editor.Text);
                     break;
                 case Picker picker:
                     node.Keys.Add(picker.Title);
-                    node.Line = "picker " + FirstOf(name, picker.Title, "picker") + ": " +
+                    node.Keys.Add(name = FirstOf(name, picker.Title, "picker"));
+                    node.Line = "picker " + name + ": " +
                                 (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "") +
                                 " [" + string.Join(" | ", picker.Items) + "]";
                     break;

@@ -4,6 +4,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using ElmeVik.ApiService;
 using Xunit;
@@ -121,9 +122,14 @@ namespace VELNENIX.Tests
             await head.WaitFor("[sign-in] Twitter");
             var popup = await head.WaitForScreen("label: Tweet about ElmeVik");
             Assert.Contains("editor editor: " + text + " " + Link(server, Jane), popup);
+
+            // The popup caps a tweet at 150 characters.
+            var mine = string.Concat(Enumerable.Repeat("Sent my bags ahead with ElmeVik, no queues at all. ", 4)).Trim();
+            head.Send("type editor " + mine);
+            await head.WaitForScreen("editor editor: " + mine.Substring(0, 150) + "\n");
             head.Send("tap Tweet");
-            var sent = await head.WaitFor("[twitter] tweet: " + text);
-            Assert.Contains(Link(server, Jane), sent);
+            var sent = await head.WaitFor("[twitter] tweet: ");
+            Assert.Contains("[twitter] tweet: " + mine.Substring(0, 150) + "\n", sent);
             await Applied(server, Jane, BonusType.TwitterShare);
         }
 
