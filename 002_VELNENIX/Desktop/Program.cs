@@ -1,7 +1,8 @@
 // The start: what the phone heads (VELNENIX.Droid / VELNENIX.iOS) did, on the headless platform
 // stand-in. It sets up the platform, the web host, the platform implementations the app calls through
-// DependencyService and XLabs' Resolver, runs Setup.Init, loads App.Instance, gives it the device's
-// push token, starts it and runs the text screen until `quit` or the end of the input.
+// DependencyService and XLabs' Resolver, runs Setup.Init, hands on a notification the app was started
+// from (VELNENIX_NOTIFICATION), loads App.Instance, gives it the device's push token, starts it and runs
+// the text screen until `quit` or the end of the input; `notify` there is a notification tapped meanwhile.
 using System;
 using Xamarin.Forms;
 using XLabs.Ioc;
@@ -35,11 +36,14 @@ namespace VELNENIX.Desktop
                 // The push service hands the app this install's token; sign-in and sign-up send it.
                 var token = DependencyService.Get<Interfaces.IPushNotification>().GetDeviceToken();
                 await Setup.Init();
+                var notification = Environment.GetEnvironmentVariable("VELNENIX_NOTIFICATION");
+                if (!string.IsNullOrWhiteSpace(notification))
+                    PushNotification.Tapped(notification, false);
                 var app = App.Instance;
                 app.SaveDeviceToken(token);
                 SocialSignIn.Watch(app);
                 app.SendStart();
-            });
+            }, notification => PushNotification.Tapped(notification, true));
             return 0;
         }
     }

@@ -1,7 +1,8 @@
 // Stands in for the phone heads' platform implementations of the app's DependencyService interfaces
 // (IRegisterUser, IVersionNumber, ISaveLoad, IResizeImage, IDialCall, Interfaces.IPushNotification),
 // done for the desktop: registration by HTTP form post, files in the data folder (VELNENIX_DATA),
-// images with SkiaSharp, the dialer as an opened tel: URI, and a per-install push token.
+// images with SkiaSharp, the dialer as an opened tel: URI, a per-install push token, and the tapped
+// notifications the phone heads handed to the app.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -86,6 +87,35 @@ namespace VELNENIX.Desktop
             if (!File.Exists(file))
                 File.WriteAllText(file, Guid.NewGuid().ToString("N"));
             return File.ReadAllText(file).Trim();
+        }
+
+        /// <summary>
+        /// A tapped notification, "ShareUs" or "ViewSite &lt;url&gt;", handed to the app as the phone heads did:
+        /// signed in, Settings.ActivePage names the page (ViewSite also sets OpenSite and Website), which the
+        /// App constructor reads at a start; while the app runs (<paramref name="running"/>) App.ChangeMainUI
+        /// takes it. That switches iOS's tabs by ActivePage; Android's main page has no tabs, so there
+        /// ActivePage is left as it is and ChangeMainUI goes on to FetchMainUI. Signed out, nothing changes.
+        /// </summary>
+        public static void Tapped(string notification, bool running)
+        {
+            var parts = notification.Trim().Split(' ', 2);
+            var page = parts[0] == "ShareUs" ? CurrentPageEnum.ShareUs : parts[0] == "ViewSite" ? CurrentPageEnum.ViewSite : CurrentPageEnum.Undefined;
+            if (page == CurrentPageEnum.Undefined)
+            {
+                Headless.Output.Line("[?] notify " + notification + ": no such notification");
+                return;
+            }
+            if (!AccountService.Instance.ReadyToSignIn)
+                return;
+            if (page == CurrentPageEnum.ViewSite)
+            {
+                Settings.OpenSite = true;
+                Settings.Website = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+            }
+            if (!running || Device.RuntimePlatform == Device.iOS)
+                Settings.ActivePage = page;
+            if (running)
+                App.ChangeMainUI(page);
         }
     }
 }

@@ -64,7 +64,9 @@ namespace VELNENIX
             else
             {
                 // On this path the tab is picked from Settings.ActivePage, not from pageToLoad.
-                // Only the Android MasterDetail path uses pageToLoad.
+                // Only the Android MasterDetail path uses pageToLoad. It is read before the tab pages
+                // are built, as their constructors reset it.
+                var activePage = Settings.ActivePage;
                 Application.Current.MainPage = FetchTabbedMainUI();
                 
                 // Complete Bug in Forms 2.2.0-pre3 
@@ -74,7 +76,7 @@ namespace VELNENIX
                 // by user. To get around this problem, the ShareUsPage is viewed, before being
                 // replaced by the HomePage. Never ever launch the new page inside the success/fail
                 // code.
-                if (Settings.ActivePage == CurrentPageEnum.ShareUs)
+                if (activePage == CurrentPageEnum.ShareUs)
                 {
                     Device.BeginInvokeOnMainThread(() => 
                     {

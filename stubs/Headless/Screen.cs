@@ -2,7 +2,7 @@
 // screen. It tells pages when they appear and disappear (as the platform renderers did), prints the
 // visible page as plain text when its text changes, prints and answers alerts and action sheets, and
 // runs one command a line from standard input (tap, type, pick, tab, menu, back, yes, no, resume,
-// quit). The print format and the commands are described in README.md ("The text screen").
+// notify, quit). The print format and the commands are described in README.md ("The text screen").
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -27,6 +27,7 @@ namespace Headless
         static readonly List<object> Dialogs = new List<object>();
         static readonly object Subscriber = new object();
         static List<Page> appeared = new List<Page>();
+        static Action<string> notified;
         static volatile bool endOfInput;
         static bool dirty = true;
         static string lastScreen;
@@ -34,10 +35,11 @@ namespace Headless
         /// <summary>
         /// Runs the app's start (<paramref name="start"/>) on the main thread, then the screen: it prints the
         /// visible page after each change and runs the commands read from standard input, until `quit` or
-        /// the end of the input.
+        /// the end of the input. `notify <text>` hands the text of a tapped notification to <paramref name="notify"/>.
         /// </summary>
-        public static void Run(Func<System.Threading.Tasks.Task> start)
+        public static void Run(Func<System.Threading.Tasks.Task> start, Action<string> notify)
         {
+            notified = notify;
             MessagingCenter.Subscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName, (page, args) => Open(args));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(Subscriber, Page.ActionSheetSignalName, (page, args) => Open(args));
             new Thread(() =>
@@ -418,6 +420,7 @@ namespace Headless
                     break;
                 case "back": Back(pages); break;
                 case "resume": Application.Current.SendResume(); break;
+                case "notify": notified(rest); break;
                 default: Fail(command, "unknown command"); break;
             }
         }

@@ -109,7 +109,7 @@ namespace VELNENIX.Tests
             }
         }
 
-        /// <summary>Types one screen command (tap, type, pick, tab, menu, back, yes, no, resume, quit).</summary>
+        /// <summary>Types one screen command (tap, type, pick, tab, menu, back, yes, no, resume, notify, quit).</summary>
         public void Send(string command)
         {
             lock (output) mark = output.Length;
