@@ -35,7 +35,7 @@ namespace Headless
         /// <summary>
         /// Runs the app's start (<paramref name="start"/>) on the main thread, then the screen: it prints the
         /// visible page after each change and runs the commands read from standard input, until `quit` or
-        /// the end of the input. `notify <text>` hands the text of a tapped notification to <paramref name="notify"/>.
+        /// the end of the input. `notify` hands the rest of its line, a tapped notification, to <paramref name="notify"/>.
         /// </summary>
         public static void Run(Func<System.Threading.Tasks.Task> start, Action<string> notify)
         {
