@@ -36,8 +36,8 @@ namespace VELNENIX.Tests
 
             // The same sign-in on Android, whose main page has no tabs.
             await using var android = Head.Start(server, "Android", data, Notification("ShareUs"));
-            var screen = await android.WaitForScreen("page: MasterDetail > NavigationPage > ShareUsPage");
-            Assert.Contains("label: 0\nlabel: MY REWARDS\nlabel: You haven't earned any points yet\nlabel: EARN REWARDS", screen);
+            var screen = await android.WaitForScreen("label: 0\nlabel: MY REWARDS\nlabel: You haven't earned any points yet\nlabel: EARN REWARDS");
+            Assert.Contains("page: MasterDetail > NavigationPage > ShareUsPage", screen);
             android.Send("notify ViewSite " + site);
             await android.WaitForScreen("page: MasterDetail > NavigationPage > HomePage");
             Assert.DoesNotContain("[open]", android.Output);
