@@ -46,6 +46,7 @@ namespace ElmeVik.ApiService
         /// <value>PDF, PNG, JPEG</value>
         /// </summary>
         [Required]
+        [EnumDataType(typeof(FileFormatType))]
         [Display(Name = "Image Format")]
         public FileFormatType ImageFormat { get; set; }
     }

@@ -94,7 +94,7 @@ namespace VELNENIX.Desktop
         /// signed in, Settings.ActivePage names the page (ViewSite also sets OpenSite and Website), which the
         /// App constructor reads at a start; while the app runs (<paramref name="running"/>) App.ChangeMainUI
         /// takes it. That switches iOS's tabs by ActivePage; Android's main page has no tabs, so there
-        /// ActivePage is left as it is and ChangeMainUI goes on to FetchMainUI. Signed out, nothing changes.
+        /// ChangeMainUI goes on to FetchMainUI. Signed out, nothing changes.
         /// </summary>
         public static void Tapped(string notification, bool running)
         {
@@ -112,8 +112,7 @@ namespace VELNENIX.Desktop
                 Settings.OpenSite = true;
                 Settings.Website = parts.Length > 1 ? parts[1].Trim() : string.Empty;
             }
-            if (!running || Device.RuntimePlatform == Device.iOS)
-                Settings.ActivePage = page;
+            Settings.ActivePage = page;
             if (running)
                 App.ChangeMainUI(page);
         }

@@ -48,8 +48,8 @@ namespace VELNENIX
 			}
 			client.DefaultRequestHeaders.Accept.Clear();
 			client.DefaultRequestHeaders.Accept.Add (new MediaTypeWithQualityHeaderValue ("application/json"));
-			HttpResponseMessage response = await client.GetAsync(new Uri(string.Format(Keys.WebServiceHost + "/account/AuthenticateUser?email={0}&password={1}&deviceid={2}&mobileos={3}",
-				WebUtility.UrlEncode(email), WebUtility.UrlEncode(password), WebUtility.UrlEncode(Keys.DeviceToken), mobileOS)));
+			HttpResponseMessage response = await client.PostAsync(new Uri(Keys.WebServiceHost + "/account/AuthenticateUser"), new FormUrlEncodedContent(new Dictionary<string, string> {
+				{ "email", email }, { "password", password }, { "deviceid", Keys.DeviceToken }, { "mobileos", mobileOS.ToString() } }));
 
 			if (response.IsSuccessStatusCode)
 			{
@@ -65,6 +65,7 @@ namespace VELNENIX
 
 		public async Task<bool> LogOut()
 		{
+			client.DefaultRequestHeaders.Accept.Clear();
 			client.DefaultRequestHeaders.Accept.Add (new MediaTypeWithQualityHeaderValue ("application/json"));
 			string creds = Convert.ToBase64String(Encoding.UTF8.GetBytes(AccountService.Instance.AuthenticationToken + ":"));
 			client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", creds );
@@ -105,7 +106,7 @@ namespace VELNENIX
 				var content = new StringBuilder();
 
 				foreach (KeyValuePair<string, string> kvp in values) {
-					content.Append(kvp.Key + "=" + kvp.Value + "&");
+					content.Append(kvp.Key + "=" + WebUtility.UrlEncode(kvp.Value) + "&");
 				}
 
 				var registerResult = DependencyService.Get<IRegisterUser> ().RegisterUser(content.ToString());
@@ -125,6 +126,7 @@ namespace VELNENIX
 
 		public async Task<ICollection<ReasonForUsingUs>> ReasonsForUsingUs ()
 		{
+			client.DefaultRequestHeaders.Accept.Clear();
 			client.DefaultRequestHeaders.Accept.Add (new MediaTypeWithQualityHeaderValue ("application/json"));
 			HttpResponseMessage response = await client.GetAsync(new Uri(string.Format(Keys.WebServiceHost + "/account/ReasonsForUsingUs", "")));
 
@@ -142,6 +144,7 @@ namespace VELNENIX
 
 		public async Task<AppData> GetKeys()
 		{
+			client.DefaultRequestHeaders.Accept.Clear();
 			client.DefaultRequestHeaders.Accept.Add (new MediaTypeWithQualityHeaderValue ("application/json"));
 			HttpResponseMessage response = await client.GetAsync(new Uri(string.Format(Keys.WebServiceHost + "/account/appdata", "")));
 
@@ -164,6 +167,7 @@ namespace VELNENIX
 
 			request.Email = email;
 
+			client.DefaultRequestHeaders.Accept.Clear();
 			client.DefaultRequestHeaders.Accept.Add (new MediaTypeWithQualityHeaderValue ("application/json"));
 			var content = new StringContent(JsonConvert.SerializeObject(request), System.Text.Encoding.UTF8, "application/json");
 			HttpResponseMessage response = await client.PostAsync(new Uri(string.Format(Keys.WebServiceHost + "/account/FogottenPassword ", "")),content );
@@ -182,13 +186,14 @@ namespace VELNENIX
 
 		public async Task<GetRewardsResponse> GetRewards()
 		{
+			client.DefaultRequestHeaders.Accept.Clear();
 			client.DefaultRequestHeaders.Accept.Add (new MediaTypeWithQualityHeaderValue ("application/json"));
 			string creds = Convert.ToBase64String(Encoding.UTF8.GetBytes(AccountService.Instance.AuthenticationToken + ":"));
 			client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", creds );
 
 			GetRewardsRequest request = new GetRewardsRequest();
-			var apiVersion = Keys.WebServiceHost;
-			HttpResponseMessage response = await client.GetAsync(new Uri(string.Format(Keys.WebServiceHost + "/account/Rewards?apiversion={0}", request)));
+			var apiVersion = request.ApiVersion;
+			HttpResponseMessage response = await client.GetAsync(new Uri(string.Format(Keys.WebServiceHost + "/account/Rewards?apiversion={0}", apiVersion)));
 
 			if (response.IsSuccessStatusCode)
 			{
@@ -204,6 +209,7 @@ namespace VELNENIX
 
 		public async Task<bool> ApplyBonus(BonusType bonusType)
 		{
+			client.DefaultRequestHeaders.Accept.Clear();
 			client.DefaultRequestHeaders.Accept.Add (new MediaTypeWithQualityHeaderValue ("application/json"));
 
 
@@ -233,6 +239,7 @@ namespace VELNENIX
 
 		public async Task<Account> GetAccount()
 		{
+			client.DefaultRequestHeaders.Accept.Clear();
 			client.DefaultRequestHeaders.Accept.Add (new MediaTypeWithQualityHeaderValue ("application/json"));
 			string creds = Convert.ToBase64String(Encoding.UTF8.GetBytes(AccountService.Instance.AuthenticationToken + ":"));
 			client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", creds );
@@ -265,6 +272,7 @@ namespace VELNENIX
 				request.UpdatePassword = updatePassword;
 				request.NewPassword = newPassword;
 
+				client.DefaultRequestHeaders.Accept.Clear();
 				client.DefaultRequestHeaders.Accept.Add (new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue ("application/json"));
 				string creds = Convert.ToBase64String(Encoding.UTF8.GetBytes(AccountService.Instance.AuthenticationToken + ":"));
 				client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", creds );

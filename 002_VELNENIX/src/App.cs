@@ -96,8 +96,8 @@ namespace VELNENIX
         public static void ChangeMainUI(CurrentPageEnum pageToLoad)
         {
             // For ShareUs and ViewSite this only switches tabs on the current page and ignores
-            // pageToLoad. It expects MainPage to already be the TabbedPage.
-            if (Settings.ActivePage == CurrentPageEnum.ShareUs)
+            // pageToLoad, when MainPage is the TabbedPage; else (Android) FetchMainUI builds it.
+            if (Settings.ActivePage == CurrentPageEnum.ShareUs && Application.Current.MainPage is TabbedPage)
             {
                 Device.BeginInvokeOnMainThread(() => 
                 {
@@ -106,7 +106,7 @@ namespace VELNENIX
                 });
                 Settings.ActivePage = CurrentPageEnum.Home;
             }
-            else if (Settings.ActivePage == CurrentPageEnum.ViewSite)
+            else if (Settings.ActivePage == CurrentPageEnum.ViewSite && Application.Current.MainPage is TabbedPage)
             {
                 Device.BeginInvokeOnMainThread(() => 
                 {

@@ -88,7 +88,11 @@ namespace VELNENIX
               DialogService.ShowError(Strings.ErrorOccurred);
             }
           }
-          else DialogService.ShowError(Strings.NoInternetConnection);
+          else
+          {
+            DialogService.HideLoading();
+            DialogService.ShowError(Strings.NoInternetConnection);
+          }
         }
         else
         {
@@ -97,8 +101,10 @@ namespace VELNENIX
       }
       catch (Exception exc)
       {
-        // Exceptions are reported and swallowed, so the caller only sees false.
+        // Exceptions are reported and shown as an error, and the caller sees false.
         Insights.Report(exc);
+        DialogService.HideLoading();
+        DialogService.ShowError(Strings.ErrorOccurred);
       }
       finally
       {

@@ -59,12 +59,18 @@ namespace VELNENIX
           else
             DialogService.ShowError(Strings.ErrorOccurred);
         }
-        else DialogService.ShowError(Strings.NoInternetConnection);
+        else
+        {
+          DialogService.HideLoading();
+          DialogService.ShowError(Strings.NoInternetConnection);
+        }
 
       }
       catch (Exception exc)
       {
         Insights.Report(exc);
+        DialogService.HideLoading();
+        DialogService.ShowError(Strings.ErrorOccurred);
       }
       finally
       {

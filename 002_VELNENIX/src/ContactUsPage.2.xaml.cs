@@ -41,7 +41,7 @@ namespace VELNENIX
 		/// <summary>
 		/// Orders are fetched only while CurrentOrders is null, so later appearances reuse the
 		/// first result. The UI is rebuilt every time. It must come after the fetch, because
-		/// IntroductionLayout and NumbersLayout read CurrentOrders.Count.
+		/// IntroductionLayout and NumbersLayout read CurrentOrders.Count; with none fetched they show the GB number.
 		/// </summary>
 		public async void OnAppearing (object sender, EventArgs e) {
 			if (ViewModel.CurrentOrders == null) {
@@ -109,7 +109,7 @@ namespace VELNENIX
 			layout.Children.Add (labelLayout);
 			// Uses the same Count > 0 test as NumbersLayout. Keep the intro text and the listed
 			// numbers in step.
-			if (ViewModel.CurrentOrders.Count > 0) {
+			if (ViewModel.CurrentOrders != null && ViewModel.CurrentOrders.Count > 0) {
 				labelLayout.Children.Add (new VELNENIXBoldLabel {
 					Text = "Please find below the relevant contact numbers for all of your current orders",
 					Style = Styles.StandardFontLabelBold,
@@ -133,7 +133,7 @@ namespace VELNENIX
 			};
 			layout.Children.Add(new BoxView{Color = Colours.CellSeparatorColour, HeightRequest = 0.5});
 			var numberLayout = new StackLayout {Padding = new Thickness(0,20), Spacing = 20};
-			if(ViewModel.CurrentOrders.Count > 0) {
+			if(ViewModel.CurrentOrders != null && ViewModel.CurrentOrders.Count > 0) {
 				// Numbers are de-duplicated across all orders by exact PhoneNumber string.
 				// Example: orders {A, B} and {B, C} show A, B, C. A shared number keeps the
 				// country and description of its first occurrence. The same number written with

@@ -69,13 +69,19 @@ namespace VELNENIX
           else
             DialogService.ShowError(Strings.ErrorOccurred); 
         }
-        else DialogService.ShowError(Strings.NoInternetConnection);
+        else
+        {
+          DialogService.HideLoading();
+          DialogService.ShowError(Strings.NoInternetConnection);
+        }
 
       }
       catch (Exception exc)
       {
-        // Errors are reported and not rethrown; IsBusy is still reset by the finally block.
+        // Errors are reported and shown, not rethrown; IsBusy is still reset by the finally block.
         Insights.Report(exc);
+        DialogService.HideLoading();
+        DialogService.ShowError(Strings.ErrorOccurred);
       }
       finally
       {

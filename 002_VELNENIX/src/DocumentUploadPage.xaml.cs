@@ -155,6 +155,20 @@ namespace VELNENIX{
 
 						Image img = new Image() { Source = "blueCamera.png" };
 
+						// The same hidden button and tap as an outstanding row's, so the photo replaces this document.
+						Button btn = new Button{
+							Text = "Document " + currentDocNo,
+							StyleId = completedAction.AdditionalInfo + "Button",
+							IsVisible = false
+						};
+
+						var tap = new TapGestureRecognizer();
+						tap.Tapped += async (sender, e) =>
+						{
+							await TakePicture(btn, labelTick, img);
+						};
+
+						UploadItemLayout.GestureRecognizers.Add(tap);
 						UploadItemLayout.Children.Add(label);
 						UploadItemLayout.Children.Add(img);
 					}
@@ -446,7 +460,7 @@ namespace VELNENIX{
 
 					using (var memoryStream = new MemoryStream())
 					{
-						media.Source.CopyTo(memoryStream);
+						using (var source = media.Source) source.CopyTo(memoryStream);
 						// The stream is rewound after the copy so later reads start from the first
 						// byte.
 						memoryStream.Position = 0;

@@ -163,6 +163,7 @@ namespace VELNENIX
             else if (Xamarin.Forms.Device.OS == TargetPlatform.iOS)
             {
                 IsNotFirst = false;
+                permanentRun = false;
                 App.FetchMainUI(CurrentPageEnum.Home);
             }
         }

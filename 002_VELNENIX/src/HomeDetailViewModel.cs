@@ -287,8 +287,7 @@ namespace VELNENIX
                     // are read back from the shared instance only when it returns true.
                     var result = await OrderService.Instance.GetOrderTracking(CurrentOrder.JourneyId);
 
-                    // Hidden before the error dialog so the two do not overlap; on the offline
-                    // path and on an exception the loading dialog is not hidden here.
+                    // Hidden before the error dialog so the two do not overlap.
                     DialogService.HideLoading();
 
                     if (result)
@@ -297,13 +296,17 @@ namespace VELNENIX
                     }
                     else DialogService.ShowError(Strings.ErrorOccurred);
                 }
-                else DialogService.ShowError(Strings.NoInternetConnection);
+                else
+                {
+                    DialogService.HideLoading();
+                    DialogService.ShowError(Strings.NoInternetConnection);
+                }
             }
             catch (Exception ex)
             {
-                // Exceptions are only reported, never shown, so the user sees no message when one
-                // is thrown.
                 Xamarin.Insights.Report(ex);
+                DialogService.HideLoading();
+                DialogService.ShowError(Strings.ErrorOccurred);
             }
             finally
             {

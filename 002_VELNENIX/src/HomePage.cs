@@ -110,6 +110,7 @@ namespace VELNENIX
             }
             catch (Exception)
             {
+                DialogService.ShowError(Strings.ErrorOccurred);
             }
         }
 
@@ -897,7 +898,7 @@ namespace VELNENIX
                 // journey's page.
                 if (Device.OS == TargetPlatform.Android && Settings.HomePopUpShown)
 				{
-					if (journeys[0].OrderReference == CurrentPage.Title)
+					if (journeys.Count > 0 && journeys[0].OrderReference == CurrentPage.Title)
 					{
 						Settings.HomePopUpShown = false;
 					}

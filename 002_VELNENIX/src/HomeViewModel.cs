@@ -190,11 +190,17 @@ namespace VELNENIX
                     }
                     else DialogService.ShowError(Strings.ErrorOccurred);
                 }
-                else DialogService.ShowError(Strings.NoInternetConnection);
+                else
+                {
+                    DialogService.HideLoading();
+                    DialogService.ShowError(Strings.NoInternetConnection);
+                }
             }
             catch (Exception ex)
             {
                 Xamarin.Insights.Report(ex);
+                DialogService.HideLoading();
+                DialogService.ShowError(Strings.ErrorOccurred);
             }
             finally
             {
@@ -287,11 +293,17 @@ namespace VELNENIX
                     }
                     else DialogService.ShowError(Strings.ErrorOccurred);
                 }
-                else DialogService.ShowError(Strings.NoInternetConnection);
+                else
+                {
+                    DialogService.HideLoading();
+                    DialogService.ShowError(Strings.NoInternetConnection);
+                }
             }
             catch (Exception ex)
             {
                 Xamarin.Insights.Report(ex);
+                DialogService.HideLoading();
+                DialogService.ShowError(Strings.ErrorOccurred);
             }
             finally
             {

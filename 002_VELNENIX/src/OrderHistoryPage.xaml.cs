@@ -63,8 +63,8 @@ namespace VELNENIX
 
 		void SetupUserInterface()
 		{
-			// With an empty history the list is replaced by a single notice label.
-			if(ViewModel.OrderHistory.Count > 0)
+			// With an empty history, or none fetched, the list is replaced by a single notice label.
+			if(ViewModel.OrderHistory != null && ViewModel.OrderHistory.Count > 0)
 			{
 				var scrollView = new ScrollView();
 				var layout = new StackLayout

@@ -66,7 +66,7 @@ namespace VELNENIX
 				CurrentOrders = null;
 				return false;
 			}
-			return true;
+			return false;
 		}
 
 		public async Task<bool> GetOrderTracking(int journeyId)

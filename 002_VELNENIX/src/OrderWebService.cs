@@ -21,6 +21,7 @@ namespace VELNENIX
 		/// <summary>JSON, and the signed-in account's token as the Basic user name, as AccountWebService sends them.</summary>
 		static void SetHeaders()
 		{
+			client.DefaultRequestHeaders.Accept.Clear();
 			client.DefaultRequestHeaders.Accept.Add (new MediaTypeWithQualityHeaderValue ("application/json"));
 			string creds = Convert.ToBase64String(Encoding.UTF8.GetBytes(AccountService.Instance.AuthenticationToken + ":"));
 			client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", creds );

@@ -95,8 +95,6 @@ namespace VELNENIX
 
                 if (uploads > 0)
                 {
-                    // The loading dialog stays visible when there is no connection or when an
-                    // exception is thrown, because HideLoading is only called after the upload.
                     DialogService.ShowLoading(Strings.UploadingPhotos);
 
                     bool conn = await ConnectivityService.IsConnected();
@@ -116,7 +114,10 @@ namespace VELNENIX
                             DialogService.ShowError(Strings.UploadPhotosErrorOccurred);
                     }
                     else
+                    {
+                        DialogService.HideLoading();
                         DialogService.ShowError(Strings.NoInternetConnection);
+                    }
                 }
                 else
                 {
@@ -126,6 +127,8 @@ namespace VELNENIX
             catch (Exception ex)
             {
                 Insights.Report(ex);
+                DialogService.HideLoading();
+                DialogService.ShowError(Strings.UploadPhotosErrorOccurred);
             }
             finally
             {

@@ -425,7 +425,7 @@ namespace VELNENIX
 
 					using (var memoryStream = new MemoryStream())
 					{
-						mediaFile.Source.CopyTo(memoryStream);
+						using (var source = mediaFile.Source) source.CopyTo(memoryStream);
 						memoryStream.Position = 0;
 
 						byte[] resized = memoryStream.ToArray();

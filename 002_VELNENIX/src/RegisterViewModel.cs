@@ -133,8 +133,6 @@ namespace VELNENIX
                 // An empty result from IsValid means every check passed.
                 if (valid == string.Empty)
                 {
-                    // The loading dialog stays visible when there is no connection or an exception
-                    // is thrown, because HideLoading only runs after CreateAccount.
                     DialogService.ShowLoading(Strings.Registering);
 
                     bool conn = await ConnectivityService.IsConnected();
@@ -165,7 +163,10 @@ namespace VELNENIX
                         }
                     }
                     else
+                    {
+                        DialogService.HideLoading();
                         DialogService.ShowError(Strings.NoInternetConnection);
+                    }
                 }
                 else
                 {
@@ -175,6 +176,8 @@ namespace VELNENIX
             catch (Exception ex)
             {
                 Insights.Report(ex);
+                DialogService.HideLoading();
+                DialogService.ShowError(Strings.ErrorOccurred);
             }
             finally
             {

@@ -263,7 +263,7 @@ namespace VELNENIX
         /// <summary>
         /// Returns true only when the server accepts the review. A validation error, no connection,
         /// a rejected submit or an exception all return false. An exception is reported to Insights
-        /// and shows no message.
+        /// and shown as an error.
         /// </summary>
         public async Task<bool> ExecuteSubmitReviewUserCommand()
         {
@@ -296,6 +296,7 @@ namespace VELNENIX
                     }
                     else
                     {
+                        DialogService.HideLoading();
                         DialogService.ShowError(Strings.NoInternetConnection);
                     }
                 }
@@ -307,6 +308,8 @@ namespace VELNENIX
             catch (Exception ex)
             {
                 Insights.Report(ex);
+                DialogService.HideLoading();
+                DialogService.ShowError(Strings.ErrorOccurred);
             }
             finally
             {

@@ -232,7 +232,7 @@ namespace VELNENIX
                 popUpShowing = true;
 
             } catch (Exception e) {
-
+                DialogService.ShowError(Strings.ErrorOccurred);
             }
         }
 

@@ -54,7 +54,7 @@ namespace VELNENIX
 					Value = Device.OnPlatform (
 						"Cervo-Regular",
 						null,
-						"\\Assets\\Fonts\\CervoRegular.otf#CervoRegular")
+						"\\Assets\\Fonts\\CervoRegular.otf#Cervo-Regular")
 				},
 				new Setter {
 					Property = Label.FontSizeProperty,
@@ -79,7 +79,7 @@ namespace VELNENIX
 					Value = Device.OnPlatform (
 						"Cervo-Regular",
 						null,
-						"\\Assets\\Fonts\\CervoRegular.otf#CervoRegular")
+						"\\Assets\\Fonts\\CervoRegular.otf#Cervo-Regular")
 				},
 				new Setter {
 					Property = Label.FontSizeProperty,
@@ -108,7 +108,7 @@ namespace VELNENIX
 					Value = Device.OnPlatform (
 						"Cervo-Regular",
 						null,
-						"\\Assets\\Fonts\\CervoRegular.otf#CervoRegular")
+						"\\Assets\\Fonts\\CervoRegular.otf#Cervo-Regular")
 				},
 				new Setter {
 					Property = Label.FontSizeProperty,

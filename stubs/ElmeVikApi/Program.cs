@@ -113,9 +113,11 @@ namespace ElmeVikApi
 
             // ---- account ----
 
-            app.MapGet("/account/AuthenticateUser", (HttpContext ctx) =>
+            app.MapPost("/account/AuthenticateUser", async (HttpContext ctx) =>
             {
-                var q = ctx.Request.Query;
+                if (!ctx.Request.HasFormContentType)
+                    return BadRequest("Expected an application/x-www-form-urlencoded body");
+                var q = await ctx.Request.ReadFormAsync();
                 if (!int.TryParse(q["mobileos"], out _))
                     return BadRequest("mobileos must be a number");
                 lock (store)

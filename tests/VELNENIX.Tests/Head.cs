@@ -50,13 +50,15 @@ namespace VELNENIX.Tests
         /// <summary>
         /// Starts the head against <paramref name="server"/> on <paramref name="platform"/> ("Android" or "iOS"),
         /// with <paramref name="dataFolder"/> as its data (default: a new temporary folder) and any extra settings
-        /// (e.g. VELNENIX_CAMERA).
+        /// (e.g. VELNENIX_CAMERA); <paramref name="offline"/> starts it in a network namespace of its own
+        /// (unshare -n), whose only interface, loopback, is down: the device has no network.
         /// </summary>
         public static Head Start(ElmeVikApi.Server server, string platform = "Android", string dataFolder = null,
-                                 IDictionary<string, string> settings = null)
+                                 IDictionary<string, string> settings = null, bool offline = false)
         {
             dataFolder ??= Directory.CreateTempSubdirectory("velnenix-").FullName;
-            var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
+            var dotnet = Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet";
+            var start = new ProcessStartInfo(offline ? "unshare" : dotnet)
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
@@ -65,6 +67,11 @@ namespace VELNENIX.Tests
                 WorkingDirectory = AppContext.BaseDirectory,
                 StandardOutputEncoding = Encoding.UTF8,
             };
+            if (offline)
+            {
+                start.ArgumentList.Add("-n");
+                start.ArgumentList.Add(dotnet);
+            }
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "VELNENIX.Desktop.dll"));
             start.Environment["VELNENIX_DATA"] = dataFolder;
             start.Environment["VELNENIX_API"] = server.Url;

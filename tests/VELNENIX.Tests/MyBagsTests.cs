@@ -94,6 +94,20 @@ namespace VELNENIX.Tests
         }
 
         [Fact]
+        public async Task Back_from_an_order_action_after_the_orders_ended_shows_No_Current_Orders()
+        {
+            await using var server = await Head.StartServerAsync();
+            await using var head = await GJobs.SignIn(server, "Android");
+            head.Send("tap Pay Now");
+            await head.WaitForScreen("web: https://pay.elmevik.example/invoice/INV-100101");
+            GJobs.Read(server, a => { a.CurrentJourneys.Clear(); return 0; });    // delivered meanwhile
+            head.Send("back");
+            await head.WaitForScreen("label: No Current Orders");
+            await head.CurrentScreen();
+            Assert.DoesNotContain("[error]", head.Output);
+        }
+
+        [Fact]
         public async Task An_order_shows_its_route_status_actions_tracking_order_info_bags_and_addresses()
         {
             await using var server = await Head.StartServerAsync();

@@ -40,6 +40,8 @@ namespace VELNENIX.Tests
             Assert.Contains("page: MasterDetail > NavigationPage > ShareUsPage", screen);
             android.Send("notify ViewSite " + site);
             await android.WaitForScreen("page: MasterDetail > NavigationPage > HomePage");
+            android.Send("notify ShareUs");
+            await android.WaitForScreen("page: MasterDetail > NavigationPage > ShareUsPage");
             Assert.DoesNotContain("[open]", android.Output);
             Assert.DoesNotContain("[unhandled]", android.Output);
         }

@@ -50,14 +50,14 @@ namespace VELNENIX.Tests
 
             head.Send("type Full Name Ann Newbie");
             head.Send("type Email jane.traveller@example.com");
-            head.Send("type Password pass12345");
-            head.Send("type Confirm Password pass1234");
+            head.Send("type Password p&ss 12+34=5");
+            head.Send("type Confirm Password p&ss 12+34");
             head.Send("pick reasonForUsingUsPicker Moving abroad");
             head.Send("tap chkSubscribe");
             head.Send("tap Register");
             await head.WaitFor("[error] Passwords don't match");
 
-            head.Send("type Confirm Password pass12345");
+            head.Send("type Confirm Password p&ss 12+34=5");      // sent form-encoded, as typed
             head.Send("tap Register");
             await head.WaitFor("[error] Error Occurred");
 
@@ -67,7 +67,7 @@ namespace VELNENIX.Tests
             lock (server.Store)
             {
                 var account = server.Store.FindByEmail("ann.newbie@example.com");
-                Assert.Equal(("Ann Newbie", "pass12345", 3, true), (account.FullName, account.Password, account.ReasonForUsingUs, account.SubscribeToNewsletter));
+                Assert.Equal(("Ann Newbie", "p&ss 12+34=5", 3, true), (account.FullName, account.Password, account.ReasonForUsingUs, account.SubscribeToNewsletter));
                 // The app signed in with the new account after registering: the server issued it a second token.
                 Assert.Equal(2, server.Store.Tokens.Values.Count(a => a == account));
             }

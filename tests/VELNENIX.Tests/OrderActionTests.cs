@@ -96,6 +96,27 @@ namespace VELNENIX.Tests
         }
 
         [Fact]
+        public async Task A_completed_document_asked_for_again_is_photographed_and_uploaded_again()
+        {
+            await using var server = await Head.StartServerAsync();
+            GJobs.Read(server, a =>
+            {
+                a.CurrentJourneys.Single(j => j.JourneyId == 101).CompletedActions
+                    .Add(new JourneyAction { ActionType = 4, IsMandatory = true, AdditionalInfo = "Passport" });
+                return 0;
+            });
+            await using var head = await GJobs.SignIn(server, "Android", settings: Camera());
+            head.Send("tap Upload Documents");
+            var screen = await head.WaitForScreen("page: DocumentUploadPage");
+            GJobs.InOrder(screen, "link: Reupload Passport", "link: Visa", "button: Upload Documents");
+
+            head.Send("tap Reupload Passport");
+            head.Send("tap Upload Documents");
+            await head.WaitFor("[success] Upload Photos Succeeded");
+            Assert.Equal(new[] { "Passport" }, GJobs.Read(server, a => a.Uploads.Single().Documents.Select(d => d.DocumentName).ToArray()));
+        }
+
+        [Fact]
         public async Task A_bag_photographed_and_uploaded_completes_that_bag_only()
         {
             await using var server = await Head.StartServerAsync();
