@@ -1,127 +1,67 @@
-using System;
-using System.Threading.Tasks;
-using Acr.UserDialogs;
-using ElmeVik.ApiService;
-using XLabs.Ioc;
-using Xamarin.Forms;
-using Xamarin;
-using Plugin.Connectivity.Abstractions;
-using Plugin.Connectivity;
-
 namespace VELNENIX
 {
-  public class ChangePasswordViewModel : BaseViewModel
-  {
-    private AccountService accService = AccountService.Instance;
+	using System;
 
-    private string newPassword;
-    private string confirmPassword;
+	using Xamarin.Forms;
 
-    public string NewPassword { get { return newPassword; } set { newPassword = value; OnPropertyChanged("NewPassword"); } }
-    public string ConfirmPassword { get { return confirmPassword; } set { confirmPassword = value; OnPropertyChanged("ConfirmPassword"); } }
+	public partial class ChangePasswordPage:ContentPage
+	{
+		ChangePasswordViewModel ViewModel
+		{
+			get{ return BindingContext as ChangePasswordViewModel;}
+		}
 
-    private Command savePasswordUserCommand;
+		public ChangePasswordPage()
+		{
+			Settings.ActivePage = CurrentPageEnum.Undefined;
+			// Set before InitializeComponent, so the bindings the XAML creates find this view
+			// model as soon as they exist.
+			this.BindingContext = new ChangePasswordViewModel();
+			InitializeComponent();
+			// Must run after InitializeComponent, which assigns the named controls this method
+			// styles.
+			SetUpStyles();
+			if (Xamarin.Forms.Device.OS == TargetPlatform.Android) {
+				this.Title = Strings.EditDetails;
+				NavigationPage.SetTitleIcon (this, "transparent.png");
+			}
+			if (Xamarin.Forms.Device.OS != TargetPlatform.Android) {
+				this.Title = Strings.ChangePassword;
+				this.ToolbarItems.Add (new ToolbarItem () { 
+					Icon = "cog.png", 
+					Command = 
+						new Command (() => 
+							{
+								Navigation.PushAsync (new CogActionPage (), true); }) });
+			}
 
-    public Command SavePasswordUserCommand
-    {
-      get
-      {
-        return savePasswordUserCommand ??
-        (savePasswordUserCommand = new Command(async () =>
-        {
-          await ExecutableSavePasswordUserCommand();
-        }));
-      }
-    }
+			// Pages pushed on top of this one show a back button with no text.
+			NavigationPage.SetBackButtonTitle (this, "");
+		}
 
-    /// <summary>
-    /// Returns an empty string when the input passes, otherwise the message to show.
-    /// </summary>
-    private string IsValid()
-    {
-      string message = string.Empty;
+		void SetUpStyles ()
+		{
+			changePasswordStackLayout.BackgroundColor = Colours.AlternateBackgroundColour;
+			saveButton.Style = Styles.StandardButtonStyle;
 
-      if (string.IsNullOrEmpty(NewPassword))
-        return Strings.BlankPassword;
-      else if (NewPassword.Length <= 4 || NewPassword.Length >= 64)
-        return Strings.InvalidPassword;
-      else if (NewPassword != ConfirmPassword)
-        return Strings.InvalidConfirmPassword;
+		}
 
-      return message;
-    }
+		async void btnSaveDetails_Clicked(object sender, EventArgs e)
+		{
 
-    public async Task<bool> ExecutableSavePasswordUserCommand()
-    {
-      // Drops repeat taps while a save is still running.
-      if (IsBusy)
-        return false;
+			bool isSaved = await ViewModel.ExecutableSavePasswordUserCommand();
 
-      IsBusy = true;
+			// If the save fails, the page stays open.
+			if (isSaved) {
+				await Navigation.PopAsync ();
 
-      try
-      {
-        string valid = IsValid();
-        // Compares against the empty string returned by IsValid on success.
-        if (valid == "")
-        {
-          DialogService.ShowLoading(Strings.UpdatingUserDetails);
+			}
+		}
 
-          if (await ConnectivityService.IsConnected())
-          {
-            UpdateAccountResponse response = await ChangePassword();
-            // Hides the loading dialog before any result dialog is shown.
-            DialogService.HideLoading();
-            if (response != null && response.Successful)
-            {
-              DialogService.ShowSuccess(Strings.PasswordUpdated);
-
-              // The finally block still clears IsBusy on this early return.
-              return true;
-            }
-            else if (response != null)
-            {
-              DialogService.ShowError(response.Message);
-            }
-            else
-            {
-              DialogService.ShowError(Strings.ErrorOccurred);
-            }
-          }
-          else
-          {
-            DialogService.HideLoading();
-            DialogService.ShowError(Strings.NoInternetConnection);
-          }
-        }
-        else
-        {
-          DialogService.ShowError(valid);
-        }
-      }
-      catch (Exception exc)
-      {
-        // Exceptions are reported and shown as an error, and the caller sees false.
-        Insights.Report(exc);
-        DialogService.HideLoading();
-        DialogService.ShowError(Strings.ErrorOccurred);
-      }
-      finally
-      {
-        IsBusy = false;
-      }
-      return false;
-    }
-
-    private async Task<UpdateAccountResponse> ChangePassword()
-    {
-      // The current name and email go with the new password, so only the password counts as changed.
-      var account = new Account();
-      account.FullName = accService.Account.FullName;
-      account.Email = accService.Account.Email;
-      account.Password = NewPassword;
-      return await accService.UpdateAccount(account, true);
-    }
-
-  }
+		public void OnDisappearing(object sender,EventArgs e)
+		{
+			GC.Collect ();
+			GC.Collect (0);
+		}
+	}
 }

@@ -1,89 +1,108 @@
 using System;
-using System.Threading.Tasks;
-using Acr.UserDialogs;
-using ElmeVik.ApiService;
-using XLabs.Ioc;
 using Xamarin.Forms;
-using Xamarin;
-using Plugin.Connectivity.Abstractions;
-using Plugin.Connectivity;
+using Xamarin.Forms.Xaml;
 
 namespace VELNENIX
 {
-  internal class CogActionViewModel : BaseViewModel
-  {
-    private AccountService accService = AccountService.Instance;
+	public partial class CogActionPage : ContentPage
+	{
+		/// <summary>
+		/// Uses "as", so this is null whenever BindingContext holds anything other than a
+		/// CogActionViewModel.
+		/// </summary>
+		private CogActionViewModel ViewModel { get { return BindingContext as CogActionViewModel; } }	
 
-    #region Command
+		public CogActionPage ()
+		{
+			Settings.ActivePage = CurrentPageEnum.Undefined;
 
-    private Command logOutCommand;
+			InitializeComponent ();
 
-    public Command LogOutCommand
-    {
-      get
-      {
-        return logOutCommand ?? (logOutCommand = new Command(async () =>
-        {
-          await ExecutableLogOutCommand();
-        }));
-      }
-    }
+			// The view model is assigned after InitializeComponent. The log-out handler reads
+			// ViewModel, so it relies on this assignment.
+			BindingContext = new CogActionViewModel ();
 
-    /// <summary>
-    /// Logs out on the server, then replaces the whole navigation stack with the landing page so no
-    /// signed-in page can be reached with back.
-    /// </summary>
-    public async Task ExecutableLogOutCommand()
-    {
-      if (IsBusy)
-        return;
-      IsBusy = true;
-      try
-      {
-        DialogService.ShowLoading(Strings.LoggingOut);
-        // Logging out needs a connection; offline, the user stays signed in.
-        if (await ConnectivityService.IsConnected())
-        {
-          bool response = await LogOut(); DialogService.HideLoading();
-          if (response)
-          {
-            // Requests a collection of generation 0 only.
-            System.GC.Collect(0);
+			if (Device.OS == TargetPlatform.Android) {
+				NavigationPage.SetTitleIcon (this, "transparent.png");
+			}
+				
+			Title = "Options";
 
-            NavigationPage navPage = new NavigationPage(new LandingPage());
-            // The new root needs the standard style, since it is built fresh here rather than
-            // reused.
-            navPage.Style = Styles.StandardNavPageStyle;
-            Application.Current.MainPage = navPage;
-          }
-          else
-            DialogService.ShowError(Strings.ErrorOccurred);
-        }
-        else
-        {
-          DialogService.HideLoading();
-          DialogService.ShowError(Strings.NoInternetConnection);
-        }
+			// The back-button title set here applies to pages pushed from this one, so Help and
+			// About show no back text.
+			NavigationPage.SetBackButtonTitle (this, "");
 
-      }
-      catch (Exception exc)
-      {
-        Insights.Report(exc);
-        DialogService.HideLoading();
-        DialogService.ShowError(Strings.ErrorOccurred);
-      }
-      finally
-      {
-        IsBusy = false;
-      }
-    }
+			var rootLayout = new StackLayout {
+				Padding = new Thickness (20, 20, 20, 20),
+				BackgroundColor = Colours.BackgroundColour,
+				VerticalOptions = LayoutOptions.FillAndExpand
+			};
 
-    #endregion
+			var buttonLayout = new StackLayout { VerticalOptions = LayoutOptions.CenterAndExpand };
 
-    private async Task<bool> LogOut()
-    {
-      bool response = await accService.LogOut();
-      return response;
-    }
-  }
+			var logOutButton = new VELNENIXButton { 
+				Style = Styles.StandardButtonStyle, 
+				StyleId = "btnLogOut", 
+				Text = Strings.LogOut, 
+				HorizontalOptions = LayoutOptions.FillAndExpand
+			};
+			// Log-out runs only on "Yes". "No" returns false and leaves the session untouched.
+			logOutButton.Clicked += async (sender, e) => {
+				var response = await DisplayAlert("Log Out", "Are you sure you want to Log Out? You will not receive any order tracking notifications.", "Yes", "No");
+				if (response) {
+					await ViewModel.ExecutableLogOutCommand();
+				}
+			};
+
+			var visitWebsiteButton = new VELNENIXButton { 
+				Text = Strings.VisitWebsite, 
+				Style = Styles.StandardButtonStyle,
+				HorizontalOptions = LayoutOptions.FillAndExpand,
+				StyleId = "btnVisitWebsite"
+			};
+			visitWebsiteButton.Clicked += (sender, e) => {
+				Device.OpenUri(new Uri("https://www.elmevik.com/"));
+			};
+
+			var helpButton = new VELNENIXButton { 
+				Style = Styles.StandardButtonStyle, 
+				StyleId = "btnHelp", 
+				Text = Strings.Help, 
+				HorizontalOptions = LayoutOptions.FillAndExpand
+			};
+			helpButton.Clicked += (sender, e) => {
+				// true opens the help content and false (below) opens the about content of the
+				// same page.
+				Navigation.PushAsync(new HelpAboutPage(true));
+			};
+
+			var aboutUsButton = new VELNENIXButton { 
+				Style = Styles.StandardButtonStyle, 
+				StyleId = "btnAbout", 
+				Text = Strings.AboutUs, 
+				HorizontalOptions = LayoutOptions.FillAndExpand
+			};
+			aboutUsButton.Clicked += (sender, e) => {
+				Navigation.PushAsync(new HelpAboutPage(false));
+			};
+
+			// The order of adding sets the on-screen order, so log-out stays last.
+			buttonLayout.Children.Add (visitWebsiteButton);
+			buttonLayout.Children.Add (helpButton);
+			buttonLayout.Children.Add (aboutUsButton);
+			buttonLayout.Children.Add (logOutButton);
+
+			rootLayout.Children.Add (buttonLayout);
+
+			rootLayout.Children.Add (
+				new Label {
+					Text = "Version: " + DependencyService.Get<IVersionNumber>().GetVersionNumber () + " | ElmeVik: " + Strings.ElmeVikPhoneNumber,
+					FontSize = 10,
+					HorizontalOptions = LayoutOptions.Center,
+					StyleId = "lblVersion"
+				});
+
+			Content = rootLayout;
+		}	
+	}
 }
