@@ -117,13 +117,13 @@ namespace ElmeVikApi
             {
                 if (!ctx.Request.HasFormContentType)
                     return BadRequest("Expected an application/x-www-form-urlencoded body");
-                var q = await ctx.Request.ReadFormAsync();
-                if (!int.TryParse(q["mobileos"], out _))
+                var form = await ctx.Request.ReadFormAsync();
+                if (!int.TryParse(form["mobileos"], out _))
                     return BadRequest("mobileos must be a number");
                 lock (store)
                 {
-                    var a = store.FindByEmail(q["email"]);
-                    if (a == null || a.Password != q["password"])
+                    var a = store.FindByEmail(form["email"]);
+                    if (a == null || a.Password != form["password"])
                         return Results.Unauthorized();
                     return Json(new LoginResponse { LoginToken = NewToken(a) });
                 }
@@ -135,20 +135,20 @@ namespace ElmeVikApi
             {
                 if (!ctx.Request.HasFormContentType)
                     return BadRequest("Expected an application/x-www-form-urlencoded body");
-                var f = await ctx.Request.ReadFormAsync();
+                var form = await ctx.Request.ReadFormAsync();
                 var errors = new List<string>();
                 var req = new RegisterRequest
                 {
-                    DeviceId = f["deviceid"],
-                    Email = f["email"],
-                    FullName = f["fullname"],
-                    Password = f["password"],
+                    DeviceId = form["deviceid"],
+                    Email = form["email"],
+                    FullName = form["fullname"],
+                    Password = form["password"],
                 };
-                if (int.TryParse(f["reasonforusingus"], out var reason)) req.ReasonForUsingUs = reason;
+                if (int.TryParse(form["reasonforusingus"], out var reason)) req.ReasonForUsingUs = reason;
                 else errors.Add("reasonforusingus must be a number");
-                if (Enum.TryParse<MobileOS>(f["mobileos"], true, out var os) && Enum.IsDefined(os)) req.MobileOS = os;
+                if (Enum.TryParse<MobileOS>(form["mobileos"], true, out var os) && Enum.IsDefined(os)) req.MobileOS = os;
                 else errors.Add("mobileos must be IOS, Android or Windows");
-                req.SubsribeToNewsletter = bool.TryParse(f["subscribetonewsletter"], out var subscribe) && subscribe;
+                req.SubsribeToNewsletter = bool.TryParse(form["subscribetonewsletter"], out var subscribe) && subscribe;
                 errors.AddRange(Validate(req));
                 if (errors.Count > 0)
                     return BadRequest(errors.ToArray());
@@ -275,7 +275,7 @@ namespace ElmeVikApi
                 return Json(true);
             }));
 
-            // Each document completes the open action of type 4 or 5 whose AdditionalInfo is its name.
+            // Each document completes the open document or bag upload action whose AdditionalInfo is its name.
             app.MapPost("/order/UploadDocuments", (HttpContext ctx, UploadDocumentsRequest req) => Authed(ctx, a =>
             {
                 if (req == null)

@@ -492,7 +492,7 @@ namespace Headless
             Fail(command, "not tappable");
         }
 
-        /// <summary>The node of <paramref name="kind"/> whose name starts <paramref name="text"/> (longest name first), and the rest of the text.</summary>
+        /// <summary>The node of type <typeparamref name="T"/> whose name starts <paramref name="text"/> (longest name first), and the rest of the text.</summary>
         static (T element, string rest) Named<T>(List<Page> pages, string text) where T : Element
         {
             foreach (var exact in new[] { true, false })

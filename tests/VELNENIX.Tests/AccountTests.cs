@@ -1,4 +1,4 @@
-// The account jobs (issue 8): My Account and Edit Details (J33, J34), change password (J35), each run
+// The account jobs: My Account and Edit Details, change password, each run
 // through the head's text screen against the server stand-in.
 using System.Threading.Tasks;
 using Xunit;

@@ -1,4 +1,4 @@
-// Contact Us (issue 10, J30-J32): the contact numbers of the current orders, each once, or the GB number with
+// Contact Us: the contact numbers of the current orders, each once, or the GB number with
 // no orders; tapping a number dials it (tel:); Email us opens mailto:.
 using System.Linq;
 using System.Text.RegularExpressions;

@@ -1,4 +1,4 @@
-// My Bags (issue 9: J14, J15, and J36 without past orders): the carousel of current orders, the
+// My Bags: the carousel of current orders, the
 // position kept after an order action, an order's details, and an account without orders.
 using System;
 using System.Collections.Generic;
@@ -9,8 +9,8 @@ using Xunit;
 
 namespace VELNENIX.Tests
 {
-    /// <summary>What the job tests of issue 9 share: start the head and sign in, and check lines in order.</summary>
-    static class GJobs
+    /// <summary>What the order job tests share: start the head and sign in, and check lines in order.</summary>
+    static class HeadSteps
     {
         public const string Jane = "jane.traveller@example.com";
 
@@ -74,9 +74,9 @@ namespace VELNENIX.Tests
         public async Task Current_orders_are_carousel_pages_and_the_position_swiped_to_is_kept_after_an_order_action()
         {
             await using var server = await Head.StartServerAsync();
-            await using var head = await GJobs.SignIn(server, "Android");
+            await using var head = await HeadSteps.SignIn(server, "Android");
             var screen = await head.WaitForScreen("tab 0: EV-100101 (current)");
-            GJobs.InOrder(screen, "tab 0: EV-100101 (current)", "tab 1: EV-100102", "tab 2: EV-100103");
+            HeadSteps.InOrder(screen, "tab 0: EV-100101 (current)", "tab 1: EV-100102", "tab 2: EV-100103");
 
             head.Send("tab 1");
             await head.WaitForScreen("button: Print Labels");
@@ -90,17 +90,17 @@ namespace VELNENIX.Tests
             // My Bags is rebuilt (the action asked for it) and opens again on the order swiped to.
             await head.WaitFor("[loading] Loading Orders");
             screen = await head.ScreenAfter("[loading] Loading Tracking", "button: Print Labels");
-            GJobs.InOrder(screen, "tab 0: EV-100101", "tab 1: EV-100102 (current)", "tab 2: EV-100103");
+            HeadSteps.InOrder(screen, "tab 0: EV-100101", "tab 1: EV-100102 (current)", "tab 2: EV-100103");
         }
 
         [Fact]
         public async Task Back_from_an_order_action_after_the_orders_ended_shows_No_Current_Orders()
         {
             await using var server = await Head.StartServerAsync();
-            await using var head = await GJobs.SignIn(server, "Android");
+            await using var head = await HeadSteps.SignIn(server, "Android");
             head.Send("tap Pay Now");
             await head.WaitForScreen("web: https://pay.elmevik.example/invoice/INV-100101");
-            GJobs.Read(server, a => { a.CurrentJourneys.Clear(); return 0; });    // delivered meanwhile
+            HeadSteps.Read(server, a => { a.CurrentJourneys.Clear(); return 0; });    // delivered meanwhile
             head.Send("back");
             await head.WaitForScreen("label: No Current Orders");
             await head.CurrentScreen();
@@ -111,9 +111,9 @@ namespace VELNENIX.Tests
         public async Task An_order_shows_its_route_status_actions_tracking_order_info_bags_and_addresses()
         {
             await using var server = await Head.StartServerAsync();
-            await using var head = await GJobs.SignIn(server, "iOS");
+            await using var head = await HeadSteps.SignIn(server, "iOS");
             var screen = await head.WaitForScreen("button: Pay Now");
-            GJobs.InOrder(screen, "page: TabbedPage > NavigationPage > HomePage > HomeDetailPage", "tab 0.0: EV-100101 (current)",
+            HeadSteps.InOrder(screen, "page: TabbedPage > NavigationPage > HomePage > HomeDetailPage", "tab 0.0: EV-100101 (current)",
                 "label: LONDON", "label: NEW YORK", "label: IN TRANSIT", "label: Order No:", "label: EV-100101",
                 "label: ACTIONS REQUIRED", "button: Pay Now", "button: Upload Documents",
                 "label: OPTIONAL ACTIONS", "button: Photograph Bags", "button: Share Us",
@@ -135,9 +135,9 @@ namespace VELNENIX.Tests
         public async Task Without_orders_My_Bags_shows_No_Current_Orders_with_points_and_bonuses_and_history_shows_none()
         {
             await using var server = await Head.StartServerAsync();
-            await using var head = await GJobs.SignIn(server, "iOS", "label: No Current Orders", "sam.newman@example.com", "password1");
+            await using var head = await HeadSteps.SignIn(server, "iOS", "label: No Current Orders", "sam.newman@example.com", "password1");
             var screen = await head.WaitForScreen("link: Share us now on facebook to earn");
-            GJobs.InOrder(screen, "tab 0.0:  (current)", "label: No Current Orders", "label: 25", "label: MY REWARDS",
+            HeadSteps.InOrder(screen, "tab 0.0:  (current)", "label: No Current Orders", "label: 25", "label: MY REWARDS",
                 "label: EARN REWARDS", "link: Share us now on facebook to earn", "link: 50",
                 "link: Like us now on facebook to earn", "link: Share us now on twitter to earn");
             Assert.DoesNotContain("Follow us now on twitter", screen);    // applied already

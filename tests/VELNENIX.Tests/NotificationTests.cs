@@ -1,4 +1,4 @@
-// Opening the app from a tapped notification (issue 13, J44): at a start (VELNENIX_NOTIFICATION) the App
+// Opening the app from a tapped notification: at a start (VELNENIX_NOTIFICATION) the App
 // constructor's FetchMainUI takes it, while the app runs (`notify`) App.ChangeMainUI does; signed out it
 // changes nothing.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Without a network (issue 19): each job that shows a loading dialog hides it again and says there is no
+// Without a network: each job that shows a loading dialog hides it again and says there is no
 // connection, and Order History shows its empty notice, in a head started offline with a saved sign-in.
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;

@@ -1,4 +1,4 @@
-// Onboarding jobs (issue 8): sign in (J2, J3), register (J1, J4), forgotten password (J5, J6), each run
+// Onboarding jobs: sign in, register, forgotten password, each run
 // through the head's text screen against the server stand-in.
 using System.IO;
 using System.Linq;

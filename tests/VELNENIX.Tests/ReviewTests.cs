@@ -1,4 +1,4 @@
-// Reviews (issue 9: J24, J40, J42 and J41): review an order from My Bags (cancel, a check, submit) and
+// Reviews: review an order from My Bags (cancel, a check, submit) and
 // share the submitted review on Facebook or Twitter for the ReviewShare bonus.
 using System.Linq;
 using System.Threading.Tasks;
@@ -12,7 +12,7 @@ namespace VELNENIX.Tests
         /// <summary>Signs in and opens the review page of the delivered order EV-100103 from My Bags.</summary>
         static async Task<Head> OpenReview(ElmeVikApi.Server server, string platform)
         {
-            var head = await GJobs.SignIn(server, platform);
+            var head = await HeadSteps.SignIn(server, platform);
             head.Send(platform == "iOS" ? "tab 0.2" : "tab 2");
             await head.WaitForScreen("button: Review This Order");
             head.Send("tap Review This Order");
@@ -31,7 +31,7 @@ namespace VELNENIX.Tests
 
             head.Send("tap Review This Order");
             screen = await head.WaitForScreen("button: Submit");
-            GJobs.InOrder(screen, "page: NavigationPage > RateUsPage", "link: Cancel", "image: service_1", "image: booking_1",
+            HeadSteps.InOrder(screen, "page: NavigationPage > RateUsPage", "link: Cancel", "image: service_1", "image: booking_1",
                 "image: customer_1", "image: value_5", "link: My bags were delivered on time",
                 "link: I'd recommend this service to a friend", "link: I had a problem", "entry displayNameEntry: Jane", "button: Submit");
             Assert.DoesNotContain("problemDescriptionEditor", screen);
@@ -44,10 +44,10 @@ namespace VELNENIX.Tests
                       "type titleEntry Early and safe", "type descriptionEditor Bags arrived in Paris before me.", "tap Submit");
             await head.WaitFor("[success] Review Submitted");
             screen = await head.WaitForScreen("label: REVIEW SUBMITTED");
-            GJobs.InOrder(screen, "label: REVIEW SUBMITTED", "link: Share us now on facebook to earn", "link: 100",
+            HeadSteps.InOrder(screen, "label: REVIEW SUBMITTED", "link: Share us now on facebook to earn", "link: 100",
                 "link: Share us now on twitter to earn", "link: 100");
 
-            var review = GJobs.Read(server, a =>
+            var review = HeadSteps.Read(server, a =>
             {
                 Assert.False(a.CurrentJourneys.Single(j => j.JourneyId == 103).RequestReview);
                 return a.Reviews.Single();
@@ -76,7 +76,7 @@ namespace VELNENIX.Tests
             await head.WaitFor(post);
             await head.WaitFor("[success] Bonus Applied");
             await head.WaitForScreen("NavigationPage > HomePage > HomeDetailPage");      // the review page closed
-            Assert.Contains(BonusType.ReviewShare, GJobs.Read(server, a => a.AppliedBonuses.ToList()));
+            Assert.Contains(BonusType.ReviewShare, HeadSteps.Read(server, a => a.AppliedBonuses.ToList()));
         }
     }
 }

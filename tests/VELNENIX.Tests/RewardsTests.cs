@@ -1,4 +1,4 @@
-// Points and bonuses (issue 10, J25): the points, their value and one row per bonus with its points on the
+// Points and bonuses: the points, their value and one row per bonus with its points on the
 // no-orders My Bags page, Share Us and My Account, and "You've earned all your rewards" once none is left.
 using System.Linq;
 using System.Threading.Tasks;

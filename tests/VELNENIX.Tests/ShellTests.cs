@@ -1,5 +1,5 @@
-// The main shell's jobs (issue 8): the Android side menu (J8, with J10, J11, J13 from it), the iOS tabs with
-// Send a Bag (J7, J13), the Options page behind the cog (J9-J11), log out (J12) and resume (J43), each run
+// The main shell's jobs: the Android side menu (and the pages it opens), the iOS tabs with
+// Send a Bag, the Options page behind the cog, log out and resume, each run
 // through the head's text screen against the server stand-in.
 using System.Linq;
 using System.Threading.Tasks;

@@ -1,6 +1,6 @@
-// Sharing for points (issue 10): share on Facebook (J26), the Facebook like row (J27, the same post), follow on
-// Twitter (J28), tweet (J29), through the sign-in, Facebook and Twitter stand-ins, the bonus applied on the
-// server; and removing the stored Facebook / Twitter account on My Account (J38, J39).
+// Sharing for points: share on Facebook, the Facebook like row (the same post), follow on
+// Twitter, tweet, through the sign-in, Facebook and Twitter stand-ins, the bonus applied on the
+// server; and removing the stored Facebook / Twitter account on My Account.
 using System;
 using System.Diagnostics;
 using System.IO;

@@ -1,4 +1,4 @@
-// The start job (issue 7): the app opens on the Landing page without a saved sign-in, and on the main UI
+// The start job: the app opens on the Landing page without a saved sign-in, and on the main UI
 // (the side menu on Android, the five tabs on iOS) when an earlier run saved one.
 using System.Threading.Tasks;
 using Xunit;

@@ -1,4 +1,4 @@
-// The rules the reward and sharing jobs rest on (issue 10), through the app's own classes in this process:
+// The rules the reward and sharing jobs rest on, through the app's own classes in this process:
 // a failed post or follow shows its error and applies no bonus; a bonus already applied is refused; the
 // points text for none and for some points.
 using System;

@@ -1,4 +1,4 @@
-// The rules the sign-in, register and account jobs rest on (issue 8), through the app's own classes in this
+// The rules the sign-in, register and account jobs rest on, through the app's own classes in this
 // process: the register, sign-in and change-password checks (the message each shows), the flags of
 // AccountService.UpdateAccount, and the saved token's expiry.
 using System;

@@ -1,4 +1,4 @@
-// The rules under issue 9's jobs, through the app's own classes in this process: the review checks
+// The rules under the order jobs, through the app's own classes in this process: the review checks
 // (ReviewViewModel.IsValid), which actions an order shows as required, optional and completed (and its
 // dots), and the upload request built from the photos taken.
 using System.Collections.Generic;
@@ -19,7 +19,7 @@ namespace VELNENIX.Tests
         public OrderRuleTests() => InProcess.Init();
 
         [Fact]
-        public void A_review_shows_the_message_of_its_first_failing_check_and_allows_up_to_100_words()
+        public void A_review_shows_the_message_of_its_first_failing_check_and_allows_up_to_101_words()
         {
             var review = new ReviewViewModel(103) { DisplayName = null };
             var isValid = typeof(ReviewViewModel).GetMethod("IsValid", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -70,8 +70,8 @@ namespace VELNENIX.Tests
             return string.Join("\n", lines);
         }
 
-        static JourneyAction Action(int type, bool mandatory, string info = "") =>
-            new JourneyAction { ActionType = type, IsMandatory = mandatory, AdditionalInfo = info };
+        static JourneyAction Action(JourneyActionType type, bool mandatory, string info = "") =>
+            new JourneyAction { ActionType = (int)type, IsMandatory = mandatory, AdditionalInfo = info };
 
         static JourneyDetail Order(string reference, bool requestReview, JourneyAction[] actions, JourneyAction[] completed) => new JourneyDetail
         {
@@ -84,9 +84,9 @@ namespace VELNENIX.Tests
         public async Task An_order_shows_one_button_per_required_and_optional_action_type_and_its_completed_types_ticked()
         {
             var screen = await DetailPage(Order("EV-1", false,
-                new[] { Action(1, true), Action(4, true, "Passport"), Action(4, true, "Visa"), Action(7, false), Action(3, false), Action(3, false) },
-                new[] { Action(6, true), Action(4, true, "Licence"), Action(4, true, "Visa") }), 2, 3);
-            GJobs.InOrder(screen, "label: ACTIONS REQUIRED", "button: Pay Now", "button: Upload Documents",
+                new[] { Action(JourneyActionType.PaymentRequired, true), Action(JourneyActionType.DocumentImageUpload, true, "Passport"), Action(JourneyActionType.DocumentImageUpload, true, "Visa"), Action(JourneyActionType.GoToWebsite, false), Action(JourneyActionType.ContactUs, false), Action(JourneyActionType.ContactUs, false) },
+                new[] { Action(JourneyActionType.PrintLabels, true), Action(JourneyActionType.DocumentImageUpload, true, "Licence"), Action(JourneyActionType.DocumentImageUpload, true, "Visa") }), 2, 3);
+            HeadSteps.InOrder(screen, "label: ACTIONS REQUIRED", "button: Pay Now", "button: Upload Documents",
                 "label: TRACKING", "label: OPTIONAL ACTIONS", "button: Visit Website", "button: Contact Us",
                 "label: ORDER INFO", "label: UPLOADS", "label: Print Labels", "label: Customs Document Image", "label: DETAILS",
                 "dot: emptyCircle.png", "dot: filledCircle.png", "dot: emptyCircle.png");
@@ -96,8 +96,8 @@ namespace VELNENIX.Tests
             Assert.Equal(3, screen.Split('\n').Count(l => l.StartsWith("dot: ")));
 
             // A bag photo among the optional actions lifts them above the tracking, under the review button.
-            screen = await DetailPage(Order("EV-2", true, new[] { Action(5, false, "Bag-1"), Action(2, false) }, new JourneyAction[0]), 1, 1);
-            GJobs.InOrder(screen, "label: OPTIONAL ACTIONS", "button: Photograph Bags", "button: Share Us", "button: Review This Order",
+            screen = await DetailPage(Order("EV-2", true, new[] { Action(JourneyActionType.BagImageUpload, false, "Bag-1"), Action(JourneyActionType.Share, false) }, new JourneyAction[0]), 1, 1);
+            HeadSteps.InOrder(screen, "label: OPTIONAL ACTIONS", "button: Photograph Bags", "button: Share Us", "button: Review This Order",
                 "label: TRACKING", "label: ORDER INFO", "label: DETAILS");
             Assert.DoesNotContain("ACTIONS REQUIRED", screen);
             Assert.DoesNotContain("label: UPLOADS", screen);
@@ -111,8 +111,8 @@ namespace VELNENIX.Tests
             await using var server = await Head.StartServerAsync();
             Keys.WebServiceHost = server.Url;
             lock (server.Store)
-                server.Store.Tokens["issue9-upload"] = server.Store.FindByEmail(GJobs.Jane);
-            AccountService.Instance.AuthenticationToken = "issue9-upload";
+                server.Store.Tokens["upload-token"] = server.Store.FindByEmail(HeadSteps.Jane);
+            AccountService.Instance.AuthenticationToken = "upload-token";
             var photos = new PhotoSelectViewModel(new JourneyDetail { JourneyId = 101 })
             {
                 Uploads = new List<Upload>
@@ -124,7 +124,7 @@ namespace VELNENIX.Tests
             var shown = await InProcess.Shown(async () =>
             {
                 Assert.True(await photos.ExecuteUploadDocumentsCommand());
-                var sent = GJobs.Read(server, a => a.Uploads.Single());
+                var sent = HeadSteps.Read(server, a => a.Uploads.Single());
                 Assert.Equal(101, sent.JourneyId);
                 var document = Assert.Single(sent.Documents);
                 Assert.Equal(("Passport", "cGFzc3BvcnQ=", FileFormatType.JPEG), (document.DocumentName, document.Image, document.ImageFormat));
@@ -133,7 +133,7 @@ namespace VELNENIX.Tests
                 Assert.False(await photos.ExecuteUploadDocumentsCommand());
             });
             Assert.Equal(new[] { "[loading] Uploading Photos", "[loading done]", "[success] Upload Photos Succeeded", "[error] No Photos to Upload" }, shown);
-            Assert.Single(GJobs.Read(server, a => a.Uploads.ToList()));
+            Assert.Single(HeadSteps.Read(server, a => a.Uploads.ToList()));
         }
     }
 }
