@@ -416,7 +416,7 @@ namespace VELNENIX
 				// empty.
 				if (orderCount > 1)
 				{
-					StackLayout relative = new StackLayout()
+					StackLayout dotsLayout = new StackLayout()
 					{
 						BackgroundColor = Colours.AlternateBackgroundColour,
 						Orientation = StackOrientation.Horizontal,
@@ -449,9 +449,9 @@ namespace VELNENIX
 						}
 					}
 
-					relative.Children.Add(inner);
+					dotsLayout.Children.Add(inner);
 
-					pageLayout.Children.Add(relative);
+					pageLayout.Children.Add(dotsLayout);
 					_PopUpLayout.Content = pageLayout;
 					Content = _PopUpLayout;
 				}
@@ -495,10 +495,10 @@ namespace VELNENIX
             if (actions.Count() != 0)
             {
 
-                // When any optional action is a bag upload (type 5), ActionsLayout already shows
+                // When any optional action is a bag upload, ActionsLayout already shows
                 // every optional action near the top. This section is then skipped, so the actions
                 // are not listed twice.
-                if (actions.Where(o => o.ActionType == 5).Count() == 0)
+                if (actions.Where(o => o.ActionType == (int)JourneyActionType.BagImageUpload).Count() == 0)
                 {
                     StackLayout firstLayout = new StackLayout()
                     {
@@ -596,7 +596,7 @@ namespace VELNENIX
 				relativeLayout.Children.Add(cloudImage2, Constraint.Constant(0), Constraint.Constant(0));
 			}
 
-            //Thumb/hand image - non animated images
+            // The hand image, for delivered only
             if (ViewModel.GifImage == "delivered.gif")
             {
                 // For delivered, the hand is added here, before the grass strip, so the grass is
@@ -644,25 +644,25 @@ namespace VELNENIX
             {
                 if (ViewModel.GifImage != "delivered.gif")
                 {
-                    var rightMargin = 20;
-                    var middleMargin = 0;
+                    var leftMargin = 20;
+                    var topMargin = 0;
                     if (ViewModel.GifImage == "road.gif")
                     {
-                        rightMargin = 18;
-                        middleMargin = 15;
+                        leftMargin = 18;
+                        topMargin = 15;
                     }
                     else if (ViewModel.GifImage == "pickup.gif")
                     {
-                        rightMargin = 40;
-                        middleMargin = 0;
+                        leftMargin = 40;
+                        topMargin = 0;
                     }
-                    relativeLayout.Children.Add(frontImage, Constraint.Constant(rightMargin), Constraint.Constant(middleMargin));
+                    relativeLayout.Children.Add(frontImage, Constraint.Constant(leftMargin), Constraint.Constant(topMargin));
 
                     if (ViewModel.GifImage == "road.gif")
                     {
                         // The wheels are a separate static image at the same offset as the body,
                         // so only the body bobs.
-                        relativeLayout.Children.Add(new Image() { Source = "wheels.png" }, Constraint.Constant(rightMargin), Constraint.Constant(middleMargin));
+                        relativeLayout.Children.Add(new Image() { Source = "wheels.png" }, Constraint.Constant(leftMargin), Constraint.Constant(topMargin));
                     }
                 }
             }
@@ -670,24 +670,24 @@ namespace VELNENIX
             {
                 if (ViewModel.GifImage != "delivered.gif")
                 {
-                    var rightMargin = 0.0;
-                    rightMargin += ((displayWidth - 320) / 2);
-                    var middleMargin = 0;
+                    var leftMargin = 0.0;
+                    leftMargin += ((displayWidth - 320) / 2);
+                    var topMargin = 0;
                     if (ViewModel.GifImage == "road.gif")
                     {
-                        middleMargin = 10;
+                        topMargin = 10;
                     }
                     else if (ViewModel.GifImage == "pickup.gif")
                     {
                         // Pickup shifts the front image 10 units further right. On a 375-wide
                         // display that gives 27.5 + 10 = 37.5.
-                        rightMargin = 10 + ((displayWidth - 320) / 2);
+                        leftMargin = 10 + ((displayWidth - 320) / 2);
                     }
-                    relativeLayout.Children.Add(frontImage, Constraint.Constant(rightMargin), Constraint.Constant(middleMargin));
+                    relativeLayout.Children.Add(frontImage, Constraint.Constant(leftMargin), Constraint.Constant(topMargin));
 
                     if (ViewModel.GifImage == "road.gif")
                     {
-                        relativeLayout.Children.Add(new Image() { Source = "wheels.png" }, Constraint.Constant(rightMargin), Constraint.Constant(middleMargin));
+                        relativeLayout.Children.Add(new Image() { Source = "wheels.png" }, Constraint.Constant(leftMargin), Constraint.Constant(topMargin));
                     }
                 }
             }
@@ -748,7 +748,7 @@ namespace VELNENIX
 
             nestedStackLayout.Children.Add(destinationCity);
 
-			StackLayout author = new StackLayout() { Orientation = StackOrientation.Vertical, HorizontalOptions = LayoutOptions.Center };
+			StackLayout statusLayout = new StackLayout() { Orientation = StackOrientation.Vertical, HorizontalOptions = LayoutOptions.Center };
 
 			StackLayout thirdLayout = new StackLayout()
 			{
@@ -773,11 +773,11 @@ namespace VELNENIX
 
 			thirdLayout.Children.Add(status);
 
-			author.Children.Add(new BoxView() { Color = Colours.AttentionButtonBackgroundColour, HeightRequest = 1 });
+			statusLayout.Children.Add(new BoxView() { Color = Colours.AttentionButtonBackgroundColour, HeightRequest = 1 });
 
-			author.Children.Add(thirdLayout);
+			statusLayout.Children.Add(thirdLayout);
 
-			author.Children.Add(new BoxView() { Color = Colours.AttentionButtonBackgroundColour, HeightRequest = 1 });
+			statusLayout.Children.Add(new BoxView() { Color = Colours.AttentionButtonBackgroundColour, HeightRequest = 1 });
 
 			StackLayout order = new StackLayout() { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.Center, Spacing = 0, Padding = new Thickness(0, 10, 0, 20) };
 
@@ -794,15 +794,15 @@ namespace VELNENIX
 			order.Children.Add(orderNo);
 
 
-			author.Children.Add(order);
+			statusLayout.Children.Add(order);
 
-			StackLayout final = new StackLayout() { Orientation = StackOrientation.Vertical, HorizontalOptions = LayoutOptions.CenterAndExpand, Spacing = 20, Padding = new Thickness(0, 20, 0, 0) };
+			StackLayout headerLayout = new StackLayout() { Orientation = StackOrientation.Vertical, HorizontalOptions = LayoutOptions.CenterAndExpand, Spacing = 20, Padding = new Thickness(0, 20, 0, 0) };
 
-			final.Children.Add(nestedStackLayout);
+			headerLayout.Children.Add(nestedStackLayout);
 
-			final.Children.Add(author);
+			headerLayout.Children.Add(statusLayout);
 
-			return final;
+			return headerLayout;
         }
 
         /// <summary>
@@ -850,24 +850,24 @@ namespace VELNENIX
 
             evaluatedActions = actions.Where(m => !m.IsMandatory).GroupBy(x => x.ActionType).Select(g => g.FirstOrDefault());
 
-            // A type 5 optional action pulls every optional action up into this section.
+            // An optional bag upload pulls every optional action up into this section.
             // BottomLayout checks the same condition and skips its own list.
-            if ((evaluatedActions.Where(o => o.ActionType == 5).Count()) > 0)
+            if ((evaluatedActions.Where(o => o.ActionType == (int)JourneyActionType.BagImageUpload).Count()) > 0)
             {
                 exists = true;
 
-                StackLayout layout1 = new StackLayout()
+                StackLayout optionalLayout = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     BackgroundColor = Colours.AlternateBackgroundColour,
                     Padding = new Thickness(0, 1, 0, 1)
                 };
 
-                layout1.Children.Add(new BoxView() { Color = Colours.CellSeparatorColour, HeightRequest = 0.5 });
+                optionalLayout.Children.Add(new BoxView() { Color = Colours.CellSeparatorColour, HeightRequest = 0.5 });
 
-                layout1.Children.Add(new VELNENIXLabel() { Style = Styles.VELNENIXFontLabel, Text = Strings.OptionalActions.ToUpper(), HorizontalTextAlignment = TextAlignment.Center, StyleId = "lblOptionalActions" });
+                optionalLayout.Children.Add(new VELNENIXLabel() { Style = Styles.VELNENIXFontLabel, Text = Strings.OptionalActions.ToUpper(), HorizontalTextAlignment = TextAlignment.Center, StyleId = "lblOptionalActions" });
 
-                layout.Children.Add(layout1);
+                layout.Children.Add(optionalLayout);
 
                 foreach (JourneyAction action in evaluatedActions)
                 {
@@ -919,7 +919,7 @@ namespace VELNENIX
 
             switch (action.ActionType)
             {
-                case 1:
+                case (int)JourneyActionType.PaymentRequired:
                     VELNENIXCurvedButton paymentButton = new VELNENIXCurvedButton()
                     {
                         Text = ViewModel.ActionText(action.ActionType),
@@ -937,7 +937,7 @@ namespace VELNENIX
                         Navigation.PushAsync(new WebPage(action.AdditionalInfo, ViewModel.ActionText(action.ActionType)));
                     };
                     return paymentButton;
-                case 2:
+                case (int)JourneyActionType.Share:
                     VELNENIXCurvedButton shareButton = new VELNENIXCurvedButton()
                     {
                         Text = ViewModel.ActionText(action.ActionType),
@@ -969,7 +969,7 @@ namespace VELNENIX
 
                     return shareButton;
 
-                case 3:
+                case (int)JourneyActionType.ContactUs:
                     VELNENIXCurvedButton contactButton = new VELNENIXCurvedButton()
                     {
                         Text = ViewModel.ActionText(action.ActionType),
@@ -995,7 +995,7 @@ namespace VELNENIX
                     };
                     return contactButton;
 
-                case 4:
+                case (int)JourneyActionType.DocumentImageUpload:
                     VELNENIXCurvedButton documentButton = new VELNENIXCurvedButton()
                     {
                         Text = Strings.DocumentUploadAction,
@@ -1014,7 +1014,7 @@ namespace VELNENIX
                         Navigation.PushModalAsync(new DocumentUploadPage(ViewModel.CurrentOrder));
                     };
                     return documentButton;
-                case 5:
+                case (int)JourneyActionType.BagImageUpload:
 
                     VELNENIXCurvedButton bagButton = new VELNENIXCurvedButton()
                     {
@@ -1034,7 +1034,7 @@ namespace VELNENIX
                     };
                     return bagButton;
 
-                case 6:
+                case (int)JourneyActionType.PrintLabels:
                     VELNENIXCurvedButton printButton = new VELNENIXCurvedButton()
                     {
                         Text = ViewModel.ActionText(action.ActionType),
@@ -1060,7 +1060,7 @@ namespace VELNENIX
                     };
                     return printButton;
 
-                case 7:
+                case (int)JourneyActionType.GoToWebsite:
                     VELNENIXCurvedButton websiteButton = new VELNENIXCurvedButton()
                     {
                         Text = ViewModel.ActionText(action.ActionType),
@@ -1079,7 +1079,7 @@ namespace VELNENIX
                     };
                     return websiteButton;
 
-                case 8:
+                case (int)JourneyActionType.DocumentationRequired:
                     VELNENIXCurvedButton docsButton = new VELNENIXCurvedButton()
                     {
                         Text = ViewModel.ActionText(action.ActionType),
@@ -1181,15 +1181,15 @@ namespace VELNENIX
                 Orientation = StackOrientation.Vertical,
             };
 
-            string image = "circle.png";
+            string iconSource = "circle.png";
 
             if (item.IsCompleted)
             {
-                image = "tick.png";
+                iconSource = "tick.png";
             }
             else
             {
-                image = "circle.png";
+                iconSource = "circle.png";
             }
 
             Label dateTimeLabel = new Label() { Style = Styles.StandardFontLabel };
@@ -1210,10 +1210,10 @@ namespace VELNENIX
                 dateTimeLabel.Text = item.EventDateTime.Value.ToString("dd/MM/yy") + " (estimated)";
             }
 
-            Image image1 = new Image()
+            Image icon = new Image()
             {
                 Aspect = Aspect.AspectFit,
-                Source = image
+                Source = iconSource
             };
 
             Label status = new Label() { Style = Styles.StandardFontLabel, HorizontalTextAlignment = TextAlignment.Start, Text = item.StatusName };
@@ -1222,21 +1222,21 @@ namespace VELNENIX
 
             var detailLayout = new StackLayout() { Orientation = StackOrientation.Horizontal };
 
-            var horizontalLayout = new StackLayout() { Orientation = StackOrientation.Vertical };
+            var textLayout = new StackLayout() { Orientation = StackOrientation.Vertical };
 
             var separatorLayout = new StackLayout() { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.StartAndExpand, Padding = new Thickness(5, 0) };
 
             separatorLayout.Children.Add(new Image() { Aspect = Aspect.AspectFit, Source = "splitter.png" });
 
-            horizontalLayout.Children.Add(dateTimeLabel);
+            textLayout.Children.Add(dateTimeLabel);
 
-            horizontalLayout.Children.Add(status);
+            textLayout.Children.Add(status);
 
-            horizontalLayout.Children.Add(location);
+            textLayout.Children.Add(location);
 
-            detailLayout.Children.Add(image1);
+            detailLayout.Children.Add(icon);
 
-            detailLayout.Children.Add(horizontalLayout);
+            detailLayout.Children.Add(textLayout);
 
             if (!first)
             {

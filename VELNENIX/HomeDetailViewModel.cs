@@ -83,7 +83,7 @@ namespace VELNENIX
 
             // String.Format renders a null OrderReference as an empty string rather than throwing.
             OrderNo = String.Format("{0}", CurrentOrder.OrderReference);
-            StatusColour = SetOrderStatusColour(CurrentOrder.StatusName);
+            StatusColour = GetOrderStatusColour(CurrentOrder.StatusName);
             // Display uses upper case, while the lookups below lower-case the raw name; the stored
             // CurrentOrder.StatusName is left unchanged.
             StatusName = CurrentOrder.StatusName.ToUpper();
@@ -100,28 +100,28 @@ namespace VELNENIX
         {
             switch (actionID)
             {
-                case 1:
+                case (int)JourneyActionType.PaymentRequired:
                     return Strings.PaymentRequired;
 
-                case 2:
+                case (int)JourneyActionType.Share:
                     return Strings.ShareUs;
 
-                case 3:
+                case (int)JourneyActionType.ContactUs:
                     return Strings.ContactUs;
 
-                case 4:
+                case (int)JourneyActionType.DocumentImageUpload:
                     return Strings.CustomsDocumentImage;
 
-                case 5:
+                case (int)JourneyActionType.BagImageUpload:
                     return Strings.BagImageUpload;
 
-                case 6:
+                case (int)JourneyActionType.PrintLabels:
                     return Strings.PrintLabels;
 
-                case 7:
+                case (int)JourneyActionType.GoToWebsite:
                     return Strings.VisitWebsite;
 
-                case 8:
+                case (int)JourneyActionType.DocumentationRequired:
                     return Strings.CompleteDocumentation;
 
                 default:
@@ -183,7 +183,7 @@ namespace VELNENIX
         /// <summary>
         /// Groups statuses into red, orange and green; any status not listed keeps the brand blue.
         /// </summary>
-        private Color SetOrderStatusColour(string statusName)
+        private Color GetOrderStatusColour(string statusName)
         {
             // This initial value matches the default branch, so unknown statuses come out the same
             // either way.

@@ -403,14 +403,14 @@ namespace VELNENIX
             }
             else
             {
-				var noComments = new VELNENIXBoldLabel
+				var allEarnedLabel = new VELNENIXBoldLabel
 				{
                     HorizontalTextAlignment = TextAlignment.Center,
                     Text = "You've earned all your rewards",
                     Style = Styles.StandardFontLabelBoldOrange,
                     StyleId = "lblEarned"
 				};
-                bonusLayout.Children.Add(noComments);
+                bonusLayout.Children.Add(allEarnedLabel);
             }
 
             stackLayoutMain.Children.Add(relativeLayout);
@@ -445,7 +445,7 @@ namespace VELNENIX
         /// </summary>
         private async System.Threading.Tasks.Task ShowPopUp(string token, bool isFollow)
         {
-            var stack = new Frame
+            var popUpFrame = new Frame
 			{
                 WidthRequest = 300,
                 HeightRequest = 220,
@@ -454,7 +454,7 @@ namespace VELNENIX
             };
             if (isIOS)
 			{
-				stack.WidthRequest = 260;
+				popUpFrame.WidthRequest = 260;
 			}
 			var popUpLayout = new StackLayout() {VerticalOptions=LayoutOptions.FillAndExpand};
             StackLayout buttonLayout = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand };
@@ -478,7 +478,7 @@ namespace VELNENIX
                 editText = "Hit Confirm to follow ElmeVik";
                 buttonText = "Confirm";
                 // A follow has no editable text, so this popup is shorter and has no editor.
-                stack.HeightRequest = 180;
+                popUpFrame.HeightRequest = 180;
             }
             popUpLayout.Children.Add(new Label
 			{
@@ -571,11 +571,11 @@ namespace VELNENIX
             {
                 var sv = new ScrollView();
                 sv.Content = popUpLayout;
-                stack.Content = sv;
+                popUpFrame.Content = sv;
 			}
 			else 
 			{
-				stack.Content = popUpLayout;
+				popUpFrame.Content = popUpLayout;
 			}
 
             var device = Resolver.Resolve<IDevice>();
@@ -583,16 +583,16 @@ namespace VELNENIX
             // the left offset. A 375 pt wide iOS display with the 260 wide frame gives 115 and an
             // offset of 28.75. A 1080 px Android display at scale 3 with the 300 wide frame gives
             // 60 and an offset of 15.
-            double screenWidth = (device.Display.Width / device.Display.Scale) - stack.WidthRequest;
+            double screenWidth = (device.Display.Width / device.Display.Scale) - popUpFrame.WidthRequest;
             double widthOffset = screenWidth / 4;
             if (!isIOS)
             {
-                _PopUpLayout.ShowPopup(stack,
+                _PopUpLayout.ShowPopup(popUpFrame,
                     Constraint.Constant(widthOffset),
                     Constraint.Constant(150));
             }
 			else {
-				_PopUpLayout.ShowPopup(stack,
+				_PopUpLayout.ShowPopup(popUpFrame,
                     Constraint.Constant(widthOffset),
                     Constraint.Constant(75));
 			}
@@ -687,12 +687,12 @@ namespace VELNENIX
 					socialLayout.Children.Add(socialClamp);
 					textLayout.Children.Add(facebookLike);
 
-					var followTapGestureRecognizer = new TapGestureRecognizer();
-					followTapGestureRecognizer.Tapped += async (sender, e) =>
+					var likeTapGestureRecognizer = new TapGestureRecognizer();
+					likeTapGestureRecognizer.Tapped += async (sender, e) =>
 					{
 						await ApplyBonus(BonusType.FacebookLike);
 					};
-					innerLayout.GestureRecognizers.Add(followTapGestureRecognizer);
+					innerLayout.GestureRecognizers.Add(likeTapGestureRecognizer);
 					return innerLayout;
 					
 				case BonusType.TwitterFollow:
@@ -779,8 +779,8 @@ namespace VELNENIX
                 {
                     // Stored credentials are looked up per user, with the key made from the prefix
                     // followed by the signed-in email.
-                    bool fbAccount = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Facebook" + Settings.UserEmail);
-                    if (App.FacebookAccount == null || !fbAccount)
+                    bool hasFacebookCredentials = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Facebook" + Settings.UserEmail);
+                    if (App.FacebookAccount == null || !hasFacebookCredentials)
                     {
                         await this.Navigation.PushAsync(new LoginPage());
                         // Polls every 25 ms until the login page has stored an account whose
@@ -820,8 +820,8 @@ namespace VELNENIX
                 }
                 else if (bonusType == BonusType.TwitterFollow || bonusType == BonusType.TwitterShare)
                 {
-                    bool twitterAccount = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Twitter" + Settings.UserEmail);
-                    if (App.TwitterAccount == null || !twitterAccount)
+                    bool hasTwitterCredentials = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Twitter" + Settings.UserEmail);
+                    if (App.TwitterAccount == null || !hasTwitterCredentials)
                     {
                         await this.Navigation.PushAsync(new TwitterLoginPage());
                         while (App.TwitterAccount == null || App.TwitterAccount.Status == "processing")

@@ -341,14 +341,12 @@ namespace VELNENIX
 
         async Task<bool> ApplyBonus(BonusType bonusType)
         {
-            var result = await accountService.ApplyBonus(bonusType);
-            return result;
+            return await accountService.ApplyBonus(bonusType);
         }
 
         private async Task<bool> FetchAvailableBonuses()
         {
-            var result = await accountService.GetRewards();
-            return result;
+            return await accountService.GetRewards();
         }
 
         /// <summary>

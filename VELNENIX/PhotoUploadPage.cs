@@ -112,7 +112,7 @@ namespace VELNENIX
 			int count = 1;
 			foreach (JourneyAction item in ViewModel.JourneyDetail.CompletedActions)
 			{
-				if (item.ActionType == 5)
+				if (item.ActionType == (int)JourneyActionType.BagImageUpload)
 				{
 					StackLayout itemStackLayout = new StackLayout
 					{
@@ -160,7 +160,7 @@ namespace VELNENIX
 			// be tapped.
 			foreach (JourneyAction item in ViewModel.JourneyDetail.Actions)
 			{
-				if (item.ActionType == 5)
+				if (item.ActionType == (int)JourneyActionType.BagImageUpload)
 				{
 					StackLayout itemStackLayout = new StackLayout
 					{
@@ -295,9 +295,9 @@ namespace VELNENIX
 				HorizontalTextAlignment = TextAlignment.Center
 			};
 
-			// The heading depends on whether any pending action has ActionType 5. Both branches
+			// The heading depends on whether any pending action is a bag upload. Both branches
 			// use the same description text.
-			if (ViewModel.JourneyDetail.Actions.Where(j => j.ActionType == 5).Count() > 0)
+			if (ViewModel.JourneyDetail.Actions.Where(j => j.ActionType == (int)JourneyActionType.BagImageUpload).Count() > 0)
 			{
 				welcome.Text = "Please Photograph Your Bags";
                 firstPara.Text = Strings.UploadBagsText;
