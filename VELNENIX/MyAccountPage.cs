@@ -143,42 +143,42 @@ namespace VELNENIX
         HorizontalOptions = LayoutOptions.FillAndExpand
       };
 
-      string shareLabel = "";
-      string shareLabel2 = "";
-      string shareTitle = "";
+      string title = "";
+      string editLabel = "";
+      string buttonText = "";
       // The token alone selects Facebook versus Twitter, and isFollow is ignored when a token is
       // present. Empty token with isFollow false gives Tweet, and with isFollow true gives Follow.
       if (token != "")
       {
-        shareLabel = "Post to your wall";
-        shareLabel2 = "Change/edit your post:";
-        shareTitle = "Share";
+        title = "Post to your wall";
+        editLabel = "Change/edit your post:";
+        buttonText = "Share";
       }
       else if (!isFollow)
       {
-        shareLabel = "Tweet about ElmeVik";
-        shareLabel2 = "Change/edit your tweet:";
-        shareTitle = "Tweet";
+        title = "Tweet about ElmeVik";
+        editLabel = "Change/edit your tweet:";
+        buttonText = "Tweet";
       }
       else
       {
-        shareLabel = "Follow ElmeVik";
-        shareLabel2 = "Hit Confirm to follow ElmeVik";
-        shareTitle = "Confirm";
+        title = "Follow ElmeVik";
+        editLabel = "Hit Confirm to follow ElmeVik";
+        buttonText = "Confirm";
         // The Follow popup has no editor, so the frame is 40 shorter than the other popups.
         layout.HeightRequest = 180; 
       }
 
       stackLayout.Children.Add(
         new Label {
-          Text = shareLabel,
+          Text = title,
           VerticalOptions = LayoutOptions.CenterAndExpand,
           Style = Styles.TitleFontLabel
         }
       );
 
       stackLayout.Children.Add(
-        new Label { Text = shareLabel2 }
+        new Label { Text = editLabel }
       );
 
       var additionalText = new VELNENIXShareEditor
@@ -235,7 +235,7 @@ namespace VELNENIX
 
       Button shareBn = new Button
       {
-        Text = shareTitle,
+        Text = buttonText,
         Style = Styles.StandardButtonStyle,
         VerticalOptions = LayoutOptions.EndAndExpand,
         WidthRequest = 75,
@@ -350,15 +350,15 @@ namespace VELNENIX
               HorizontalOptions = LayoutOptions.FillAndExpand
           });
 
-          StackLayout gap = new StackLayout {
+          StackLayout rewardsAndBonusLayout = new StackLayout {
             Padding = new Thickness(0, 0)
           };
 
-          gap.Children.Add(RewardsLayout()); 
-          gap.Children.Add(BonusLayout());
+          rewardsAndBonusLayout.Children.Add(RewardsLayout()); 
+          rewardsAndBonusLayout.Children.Add(BonusLayout());
 
           myAccountLayout.Children.Add(pageLayout);
-          myAccountLayout.Children.Add(gap);
+          myAccountLayout.Children.Add(rewardsAndBonusLayout);
           myAccountLayout.Children.Add(SocialLogoutLayout());
           // The section is hidden unless stored credentials exist for the current user.
           socialLogoutLayout.IsVisible = false;
@@ -366,18 +366,18 @@ namespace VELNENIX
           // Stored credentials are keyed as "VELNENIX-Facebook" or "VELNENIX-Twitter" plus the
           // user's e-mail. ApplyBonus and the remove buttons use the same keys, so all of them
           // must change together.
-          var isFacebook = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Facebook" + Settings.UserEmail);
-          var isTwitter = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Twitter" + Settings.UserEmail);
+          var hasFacebookCredentials = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Facebook" + Settings.UserEmail);
+          var hasTwitterCredentials = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Twitter" + Settings.UserEmail);
 
-          if (isFacebook || isTwitter)
+          if (hasFacebookCredentials || hasTwitterCredentials)
           {
             socialLogoutLayout.IsVisible = true;
-            if(isFacebook)
+            if(hasFacebookCredentials)
             {
               fbLogoutBtn.IsVisible = true;
             }
 
-            if (isTwitter)
+            if (hasTwitterCredentials)
             {
               twitterLogoutBtn.IsVisible = true;
             }
@@ -531,7 +531,7 @@ namespace VELNENIX
         HorizontalOptions = LayoutOptions.CenterAndExpand
       };
 
-      StackLayout innerLayout = new StackLayout { 
+      StackLayout pointsLayout = new StackLayout { 
         Orientation = StackOrientation.Vertical,
         HorizontalOptions = LayoutOptions.FillAndExpand,
         Spacing = 10
@@ -551,7 +551,7 @@ namespace VELNENIX
         StyleId = "lblPoints"
       };
 
-      StackLayout innerLayout2 = new StackLayout {
+      StackLayout rewardsTextLayout = new StackLayout {
         Orientation = StackOrientation.Vertical
       };
 
@@ -567,14 +567,14 @@ namespace VELNENIX
         StyleId = "lblRewards"  
       };
 
-      innerLayout.Children.Add(imgStar);
-      innerLayout.Children.Add(rewardsPts);
+      pointsLayout.Children.Add(imgStar);
+      pointsLayout.Children.Add(rewardsPts);
 
-      innerLayout2.Children.Add(rewardLabel);
-      innerLayout2.Children.Add(availableRewards);
+      rewardsTextLayout.Children.Add(rewardLabel);
+      rewardsTextLayout.Children.Add(availableRewards);
 
-      rewardsLayout.Children.Add(innerLayout);
-      rewardsLayout.Children.Add(innerLayout2);
+      rewardsLayout.Children.Add(pointsLayout);
+      rewardsLayout.Children.Add(rewardsTextLayout);
 
       rewardsLayout.Spacing = 20;
 
@@ -603,14 +603,14 @@ namespace VELNENIX
         VerticalOptions = LayoutOptions.Center
       };
 
-      StackLayout trackingRewards = new StackLayout {
+      StackLayout leftLineLayout = new StackLayout {
         Orientation = StackOrientation.Vertical,
         HorizontalOptions = LayoutOptions.Center,
         VerticalOptions = LayoutOptions.Center
       };
 
-      trackingRewards.Children.Add(new BoxView { Color = Colours.AttentionButtonBackgroundColour, HeightRequest = 2 });
-      stackLayout.Children.Add(trackingRewards);
+      leftLineLayout.Children.Add(new BoxView { Color = Colours.AttentionButtonBackgroundColour, HeightRequest = 2 });
+      stackLayout.Children.Add(leftLineLayout);
 
       stackLayout.Children.Add(
         new VELNENIXLabel { 
@@ -619,14 +619,14 @@ namespace VELNENIX
           StyleId = "lblTrackingTitle"
         });
 
-      StackLayout trackingRewards2 = new StackLayout {
+      StackLayout rightLineLayout = new StackLayout {
         Orientation = StackOrientation.Vertical,
         HorizontalOptions = LayoutOptions.Center,
         VerticalOptions = LayoutOptions.Center
       };
         
-      trackingRewards2.Children.Add(new BoxView { Color = Colours.AttentionButtonBackgroundColour, HeightRequest = 2 });
-      stackLayout.Children.Add(trackingRewards2);
+      rightLineLayout.Children.Add(new BoxView { Color = Colours.AttentionButtonBackgroundColour, HeightRequest = 2 });
+      stackLayout.Children.Add(rightLineLayout);
       rewardsLayout.Children.Add(stackLayout);
 
       // A null or empty list shows the all-earned message. ReviewShare bonuses never get a row,
@@ -960,10 +960,10 @@ namespace VELNENIX
       {      
         if (bonusType == BonusType.FacebookLike || bonusType == BonusType.FacebookShare)
         {
-          var isFacebook = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Facebook" + Settings.UserEmail);
+          var hasFacebookCredentials = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Facebook" + Settings.UserEmail);
 
           // Either a missing in-memory account or missing stored credentials forces a new login.
-          if (App.FacebookAccount == null || !isFacebook)
+          if (App.FacebookAccount == null || !hasFacebookCredentials)
       {
             await Navigation.PushAsync(new LoginPage());
       
@@ -1011,9 +1011,9 @@ namespace VELNENIX
         }
         else if (bonusType == BonusType.TwitterFollow || bonusType == BonusType.TwitterShare)
         {
-          var isTwitter = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Twitter" + Settings.UserEmail);
+          var hasTwitterCredentials = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Twitter" + Settings.UserEmail);
 
-          if (App.TwitterAccount == null || !isTwitter)
+          if (App.TwitterAccount == null || !hasTwitterCredentials)
           {
             await Navigation.PushAsync(new TwitterLoginPage());
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Threading.Tasks;
 using ElmeVik.ApiService;
 using Xamarin.Forms;
@@ -141,8 +140,6 @@ namespace VELNENIX
                         this.TotalPointsAvailable = accService.RewardsResponse.TotalPointsAvailable;
                         this.AffiliateLink = accService.RewardsResponse.AffiliateUrl;
 
-                        var symbol = RegionInfo.CurrentRegion.CurrencySymbol;
-
                         // Zero points gets its own message; otherwise the text reads, for example,
                         // "You’ve earned 120pts worth £3.50 off your next order", with the amount
                         // formatted by "F" in the current culture.
@@ -231,7 +228,7 @@ namespace VELNENIX
         }
 
         /// <summary>
-        /// Posts to Facebook and, on success, claims the FacebookPost bonus without showing a
+        /// Posts to Facebook and, on success, claims the FacebookShare bonus without showing a
         /// confirmation.
         /// </summary>
         public async Task ExecuteFacebookPost(String token, String additionalText, String affiliateLink)

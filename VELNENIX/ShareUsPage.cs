@@ -66,7 +66,7 @@ namespace VELNENIX
 
                 var title = "";
                 var editLabel = "";
-                var button = "";
+                var buttonText = "";
 
                 // An empty token means a Twitter popup. A non-empty token is a Facebook access
                 // token, so the Facebook branch is tested first, and isFollow only matters when
@@ -74,15 +74,15 @@ namespace VELNENIX
                 if (token != "") {
                     title = "Post to your wall";
                     editLabel = "Change/edit your post:";
-                    button = "Share";
+                    buttonText = "Share";
                 } else if (!isFollow ) {
                     title = "Tweet about ElmeVik";
                     editLabel = "Change/edit your tweet:";
-                    button = "Tweet";
+                    buttonText = "Tweet";
                 } else {
                     title = "Follow ElmeVik";
                     editLabel = "Hit Confirm to follow ElmeVik";
-                    button = "Confirm";
+                    buttonText = "Confirm";
                     // The follow prompt has no editor, so its frame is shorter.
                     frame.HeightRequest = 180;
                 }
@@ -143,8 +143,8 @@ namespace VELNENIX
                     outerLayout.Children.Add(affiliateLink);
                 }
 
-                var btnTrue = new Button {
-                    Text = button,
+                var btnConfirm = new Button {
+                    Text = buttonText,
                     Style = Styles.StandardButtonStyle,
                     VerticalOptions = LayoutOptions.EndAndExpand,
                     WidthRequest = 75,
@@ -153,7 +153,7 @@ namespace VELNENIX
 
                 // The popup is dismissed and popUpShowing cleared before the network call, so
                 // bonus taps work again while the post is still being sent.
-                btnTrue.Clicked += async (sender, e) => {
+                btnConfirm.Clicked += async (sender, e) => {
                     _PopUpLayout.DismissPopup();
                     popUpShowing = false;
 
@@ -166,21 +166,21 @@ namespace VELNENIX
                     }
                 };
 
-                horizontalLayout.Children.Add(btnTrue);
+                horizontalLayout.Children.Add(btnConfirm);
 
-                var btnFalse = new Button {
+                var btnCancel = new Button {
                     Text = "Cancel",
                     Style = Styles.EmptyBackgroundButtonStyle,
                     VerticalOptions = LayoutOptions.EndAndExpand,
                     WidthRequest = 75,
                     MinimumWidthRequest = 75
                 };
-                btnFalse.Clicked += (sender, e) => {
+                btnCancel.Clicked += (sender, e) => {
                     _PopUpLayout.DismissPopup();
                     popUpShowing = false;
                 };
 
-                horizontalLayout.Children.Add(btnFalse);
+                horizontalLayout.Children.Add(btnCancel);
 
                 outerLayout.Children.Add(horizontalLayout);
 
@@ -365,10 +365,10 @@ namespace VELNENIX
 
 		private View BonusLayout()
 		{
-			var innerLayout = new StackLayout { BackgroundColor = Colours.BackgroundColour };
-			innerLayout.Children.Add(new BoxView { Color = Colours.CellSeparatorColour, HeightRequest = 0.5 });
+			var mainLayout = new StackLayout { BackgroundColor = Colours.BackgroundColour };
+			mainLayout.Children.Add(new BoxView { Color = Colours.CellSeparatorColour, HeightRequest = 0.5 });
 
-            var outerLayout = new StackLayout {
+            var bonusListLayout = new StackLayout {
 				BackgroundColor = Colours.BackgroundColour, 
 				Orientation = StackOrientation.Vertical,
 				Padding = new Thickness(20, 40, 20, 20),
@@ -404,7 +404,7 @@ namespace VELNENIX
 
 			innerLineLayout.Children.Add(new BoxView { Color = Colours.AttentionButtonBackgroundColour, HeightRequest = 2 });
 			titleLayout.Children.Add(innerLineLayout);
-			outerLayout.Children.Add(titleLayout);
+			bonusListLayout.Children.Add(titleLayout);
 
 			// A null or empty bonus list shows the "all earned" message. A list holding only
 			// ReviewShare bonuses shows just the title, with no rows and no message.
@@ -416,7 +416,7 @@ namespace VELNENIX
 					// for them.
 					if (bonus.Type != ElmeVik.ApiService.BonusType.ReviewShare)
 					{
-						outerLayout.Children.Add(BonusInnerLayout(bonus));
+						bonusListLayout.Children.Add(BonusInnerLayout(bonus));
 					}
 				}
 			}
@@ -430,11 +430,11 @@ namespace VELNENIX
                     StyleId = "lblEarned"
 				};
 
-                outerLayout.Children.Add(lblNoRewards);
+                bonusListLayout.Children.Add(lblNoRewards);
             }
 
-            innerLayout.Children.Add(outerLayout);
-            return innerLayout;
+            mainLayout.Children.Add(bonusListLayout);
+            return mainLayout;
 		}
 
 		/// <summary>
@@ -706,9 +706,9 @@ namespace VELNENIX
                 {
                     // The stored-credential keys include the user's email, so credentials are
                     // looked up per user.
-                    var resultCredentials = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Facebook" + Settings.UserEmail);
+                    var hasFacebookCredentials = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Facebook" + Settings.UserEmail);
 
-                    if (App.FacebookAccount == null || !resultCredentials)
+                    if (App.FacebookAccount == null || !hasFacebookCredentials)
                     {
                         await Navigation.PushAsync(new LoginPage());
 
@@ -745,9 +745,9 @@ namespace VELNENIX
                 }
                 else if (bonusType == ElmeVik.ApiService.BonusType.TwitterFollow || bonusType == ElmeVik.ApiService.BonusType.TwitterShare)
                 {
-                    var resultCredentials = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Twitter" + Settings.UserEmail);
+                    var hasTwitterCredentials = DependencyService.Get<IAccount>().FindCredentials("VELNENIX-Twitter" + Settings.UserEmail);
 
-                    if (App.TwitterAccount == null || !resultCredentials)
+                    if (App.TwitterAccount == null || !hasTwitterCredentials)
                     {
 						await Navigation.PushAsync(new TwitterLoginPage());
 
