@@ -54,12 +54,12 @@ namespace VELNENIX{
 
 			InitializeComponent();
 
-			StackLayout StackLayout = new StackLayout{
+			StackLayout PageLayout = new StackLayout{
 				BackgroundColor = Colours.BackgroundColour,
 				Spacing = 0
 			};
 
-			StackLayout.Children.Add(TitleLayout());
+			PageLayout.Children.Add(TitleLayout());
 
 			StackLayout CentralLayout = new StackLayout {				
 				StyleId = "photoUploadStackLayout",
@@ -76,11 +76,11 @@ namespace VELNENIX{
 
 			CentralLayout.Children.Add(MainLayout);
 
-			ScrollView ScrollView = new ScrollView();
-			ScrollView.Content = CentralLayout;
-			StackLayout.Children.Add(ScrollView);
+			ScrollView PageScrollView = new ScrollView();
+			PageScrollView.Content = CentralLayout;
+			PageLayout.Children.Add(PageScrollView);
 
-			Content = StackLayout;
+			Content = PageLayout;
 
 		}
 
@@ -453,7 +453,7 @@ namespace VELNENIX{
 					// none is registered.
 					_mediaPicker = XLabs.Ioc.Resolver.Resolve<IMediaPicker>() ?? _device.MediaPicker;
 
-					CameraMediaStorageOptions options = new CameraMediaStorageOptions { DefaultCamera = CameraDevice.Rear, PercentQuality = (int)(100), MaxPixelDimension = 1024 };
+					CameraMediaStorageOptions options = new CameraMediaStorageOptions { DefaultCamera = CameraDevice.Rear, PercentQuality = 100, MaxPixelDimension = 1024 };
 
 					options.VerifyOptions();
 					var media = await _mediaPicker.TakePhotoAsync(options);
@@ -477,8 +477,7 @@ namespace VELNENIX{
 						// The factory returns a new stream over the same bytes on every call, so
 						// the image can be read again after this using block has disposed the
 						// original stream.
-						ImageSource image = ImageSource.FromStream(() => new MemoryStream(resized));
-						cameraImage.Source = image;
+						cameraImage.Source = ImageSource.FromStream(() => new MemoryStream(resized));
 					}
 
 					// The temporary file from the camera is deleted once its bytes are held in

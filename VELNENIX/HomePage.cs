@@ -69,7 +69,7 @@ namespace VELNENIX
             {
                 // A token of "cancelled" means no Facebook post is possible. On Android the page
                 // above this one is popped; on other platforms an error dialog is shown instead.
-                App.PostSuccessFacebookAction = new Action<string>(async token => 
+                App.PostSuccessFacebookAction = async token => 
                 {
                     if (token != "cancelled")
                     {
@@ -87,7 +87,7 @@ namespace VELNENIX
 							DialogService.ShowError(Strings.FacebookNotInstalled);
 						}
                     }
-                });
+                };
             }
             );
         }

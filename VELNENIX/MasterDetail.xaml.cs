@@ -22,14 +22,14 @@ namespace VELNENIX
 			NavigationPage.SetHasNavigationBar (this, false);
 
 			//Event handler for selecting a menu item
-			menuPage.Menu.ItemSelected += new EventHandler<SelectedItemChangedEventArgs>(
+			menuPage.Menu.ItemSelected +=
 				async (sender, e) => {
 					// Clearing SelectedItem raises ItemSelected again with no item; this check
 					// keeps NavigateTo from getting null.
 					if (menuPage.Menu.SelectedItem != null) {
 						await NavigateTo (e.SelectedItem as MenuItem);
 					}
-				});
+				};
 
 			Master = menuPage;
 

@@ -91,9 +91,9 @@ namespace VELNENIX
             try
             {
                 // How many uploads are not labelled as uploaded already
-                var uploads = Uploads.Where(u => u.Uploaded == false).ToList().Count;
+                var pendingCount = Uploads.Where(u => u.Uploaded == false).ToList().Count;
 
-                if (uploads > 0)
+                if (pendingCount > 0)
                 {
                     DialogService.ShowLoading(Strings.UploadingPhotos);
 

@@ -200,13 +200,13 @@ namespace VELNENIX
 					};
 
 
-					var ev = new TapGestureRecognizer();
-					ev.Tapped += async (sender, e) =>
+					var tap = new TapGestureRecognizer();
+					tap.Tapped += async (sender, e) =>
 					{
 						await TakePicture(btn, tickImg, cameraImg);
 					};
 
-					itemStackLayout.GestureRecognizers.Add(ev);
+					itemStackLayout.GestureRecognizers.Add(tap);
 
 					itemStackLayout.Children.Add(tickImg);
 					itemStackLayout.Children.Add(itemLabel);
@@ -248,8 +248,7 @@ namespace VELNENIX
 					// Entries are marked Uploaded only when the command reports success. This
 					// clears the unsaved-photos warning before the page closes. On failure the
 					// page stays open with the button enabled.
-					bool result = await ViewModel.ExecuteUploadDocumentsCommand();
-     				if (result		)
+     				if (await ViewModel.ExecuteUploadDocumentsCommand())
 					{
 						foreach (Upload item in ViewModel.Uploads)
 						{
@@ -339,8 +338,8 @@ namespace VELNENIX
 				Source = "xicon.png",
                 HorizontalOptions = LayoutOptions.Start
 			};
-			var ev = new TapGestureRecognizer();
-			ev.Tapped += async (sender, e) => {
+			var tap = new TapGestureRecognizer();
+			tap.Tapped += async (sender, e) => {
 				// The warning appears only when at least one taken photo has not been marked
 				// Uploaded.
 				if (ViewModel.Uploads.Where(u => u.Uploaded == false).Count() > 0)
@@ -361,7 +360,7 @@ namespace VELNENIX
 				}				
 			 };
 
-			layout.GestureRecognizers.Add(ev);
+			layout.GestureRecognizers.Add(tap);
 
 			layout.Children.Add(backImg);
 
@@ -413,15 +412,15 @@ namespace VELNENIX
 					// is used.
 					_mediaPicker = Resolver.Resolve<IMediaPicker>() ?? _device.MediaPicker;
 
-					var results = new CameraMediaStorageOptions
+					var options = new CameraMediaStorageOptions
 					{
 						DefaultCamera = CameraDevice.Rear,
 						PercentQuality = 100,
 						MaxPixelDimension = 1024
 					};
-					results.VerifyOptions();
+					options.VerifyOptions();
 
-					var mediaFile = await _mediaPicker.TakePhotoAsync(results);
+					var mediaFile = await _mediaPicker.TakePhotoAsync(options);
 
 					using (var memoryStream = new MemoryStream())
 					{
@@ -439,9 +438,7 @@ namespace VELNENIX
 						// The factory builds a new stream over the same bytes each time it is
 						// called, so the image can be re-read after the using block disposes
 						// memoryStream.
-						ImageSource imgSource = ImageSource.FromStream(() => new MemoryStream(resized));
-
-						cameraImage.Source = imgSource;
+						cameraImage.Source = ImageSource.FromStream(() => new MemoryStream(resized));
 					}
 
 					// The camera's file is deleted once its bytes are copied, so only the

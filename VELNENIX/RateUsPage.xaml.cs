@@ -42,7 +42,7 @@ namespace VELNENIX
             // The Facebook login flow calls this with a token, or with "cancelled". On Android a
             // cancel closes this page. On other platforms it marks Facebook as not installed and
             // shows an error.
-            App.PostSuccessFacebookAction = new Action<string>(async (string token) =>
+            App.PostSuccessFacebookAction = async token =>
             {
                 if (token != "cancelled")
                 {
@@ -62,7 +62,7 @@ namespace VELNENIX
                 }
 
 
-            });
+            };
         }
 
         /// <summary>
@@ -188,9 +188,9 @@ namespace VELNENIX
             // Both the Facebook and Twitter rows offer the points of the Review bonus. If the
             // server has no Review bonus, the share screen is skipped and the page closes straight
             // away.
-            var fbBonus = ViewModel.AvailableBonuses.Where(b => b.Type == BonusType.ReviewShare).FirstOrDefault();
+            var reviewShareBonus = ViewModel.AvailableBonuses.Where(b => b.Type == BonusType.ReviewShare).FirstOrDefault();
 
-            if (fbBonus == null)
+            if (reviewShareBonus == null)
             {
                 // Closes the page the same way it was opened: modally when shown with its title
                 // row (from My Bags), otherwise by a normal pop (from Order History).
@@ -216,8 +216,8 @@ namespace VELNENIX
 
             sl.Children.Add(topLayout);
             sl.Children.Add(new Label { Text = Strings.ReviewSubmittedDescription });
-            sl.Children.Add(BonusInnerLayout(BonusType.FacebookShare, fbBonus.Points));
-            sl.Children.Add(BonusInnerLayout(BonusType.TwitterShare, fbBonus.Points));
+            sl.Children.Add(BonusInnerLayout(BonusType.FacebookShare, reviewShareBonus.Points));
+            sl.Children.Add(BonusInnerLayout(BonusType.TwitterShare, reviewShareBonus.Points));
 
             sv.Content = sl;
 
@@ -495,7 +495,7 @@ namespace VELNENIX
             VELNENIXShareEditor additionalText = new VELNENIXShareEditor { HeightRequest = 80, Style = Styles.StandardVELNENIXEntryStyle };
             // The average of the four star ratings, kept as a decimal so it is not truncated. For
             // example, 5, 4, 3 and 4 give 16 / 4 = 4, and 5, 4, 4, 4 give 4.25.
-            var overallAvg = ((decimal)(ViewModel.RateBookingProcess + ViewModel.RateCustomerServiceStaff + ViewModel.RateService + ViewModel.RateValue)) / new decimal(4);
+            var overallAvg = ((decimal)(ViewModel.RateBookingProcess + ViewModel.RateCustomerServiceStaff + ViewModel.RateService + ViewModel.RateValue)) / 4m;
 
             if (token != "") // fb
                 additionalText.Text = "My Parcelwise (https://www.facebook.com/parcelwise/) Review: " + ViewModel.Description + " Overall rating: " + Math.Round(overallAvg, 2) + "/5";
@@ -504,13 +504,13 @@ namespace VELNENIX
                 // max characters for editor
                 additionalText.TextChanged += (object sender, TextChangedEventArgs args) =>
                 {
-                    var oldString = additionalText.Text;
+                    var currentText = additionalText.Text;
 
                     // Deleting the inputed character if the result surpasses the limit
-                    if (oldString.Length > 150)
+                    if (currentText.Length > 150)
                     {
-                        oldString = oldString.Remove(oldString.Length - 1);
-                        additionalText.Text = oldString;
+                        currentText = currentText.Remove(currentText.Length - 1);
+                        additionalText.Text = currentText;
                     }
                 };
                 additionalText.Text = "My parcelwise Review: " + ViewModel.Description + " Rating: " + Math.Round(overallAvg, 2) + "/5";
@@ -607,51 +607,51 @@ namespace VELNENIX
         {
             var star = this.FindByName<Image>(topic + "_" + i);
             star.Source = "star_outline.png";
-            var tapGestureRazor = new TapGestureRecognizer();
-            tapGestureRazor.Tapped += (sender, e) =>
+            var starTapGesture = new TapGestureRecognizer();
+            starTapGesture.Tapped += (sender, e) =>
             {
                 Image s = (Image)sender;
                 // The rating is read from the last character of the tapped image's StyleId. With
                 // XAML loading, this matches x:Name, so "booking_4" gives 4. The scheme only works
                 // while the star names end in a single digit from 1 to 5.
-                int num = (int)Char.GetNumericValue(s.StyleId[s.StyleId.Length - 1]);
+                int rating = (int)Char.GetNumericValue(s.StyleId[s.StyleId.Length - 1]);
                 if (topic == "service")
                 {
-                    ViewModel.RateService = num;
+                    ViewModel.RateService = rating;
                 }
                 else if (topic == "booking")
                 {
-                    ViewModel.RateBookingProcess = num;
+                    ViewModel.RateBookingProcess = rating;
                 }
                 else if (topic == "customer")
                 {
-                    ViewModel.RateCustomerServiceStaff = num;
+                    ViewModel.RateCustomerServiceStaff = rating;
                 }
                 else if (topic == "value")
                 {
-                    ViewModel.RateValue = num;
+                    ViewModel.RateValue = rating;
                 }
 
-                // Fills stars 1 to num and resets the rest to outline. After tapping star 3,
+                // Fills stars 1 to rating and resets the rest to outline. After tapping star 3,
                 // images 1–3 show selected and 4–5 show outline, so the row always reflects the
                 // last tap.
-                for (int j = 1; j <= num; j++)
+                for (int j = 1; j <= rating; j++)
                 {
-                    var lImagePart = this.FindByName<Image>(topic + "_" + j);
-                    lImagePart.Source = "star_selected.png";
+                    var selectedStar = this.FindByName<Image>(topic + "_" + j);
+                    selectedStar.Source = "star_selected.png";
                 }
                 // Setting the rest of the stars
-                if (num < 5)
+                if (rating < 5)
                 {
-                    for (int k = num + 1; k <= 5; k++)
+                    for (int k = rating + 1; k <= 5; k++)
                     {
-                        var rImagePart = this.FindByName<Image>(topic + "_" + k);
-                        rImagePart.Source = "star_outline.png";
+                        var outlineStar = this.FindByName<Image>(topic + "_" + k);
+                        outlineStar.Source = "star_outline.png";
                     }
                 }
 
             };
-            star.GestureRecognizers.Add(tapGestureRazor);
+            star.GestureRecognizers.Add(starTapGesture);
         }
 
         /// <summary>

@@ -56,8 +56,7 @@ namespace VELNENIX
                 ViewModel.ReasonsForUsingUs = AccountService.Instance.ReasonsForUsingUs;
             }
 
-            // Cast throws if any element is not a ReasonForUsingUs.
-            var reasons = ViewModel.ReasonsForUsingUs.Cast<ElmeVik.ApiService.ReasonForUsingUs>().ToList();
+            var reasons = ViewModel.ReasonsForUsingUs.ToList();
 
             if(reasons != null)
             {

@@ -130,8 +130,7 @@ namespace VELNENIX
 			Setters = {
 				new Setter {
 					// The Windows family name after "#" must match the family declared inside the
-					// font file, or Windows Phone falls back to its default font. This style and
-					// the ones below use a different name after "#" than the three styles above.
+					// font file, or Windows Phone falls back to its default font.
 					Property = Label.FontFamilyProperty,
 					Value = Device.OnPlatform (
 						"Cervo-Regular",

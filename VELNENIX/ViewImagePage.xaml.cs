@@ -28,7 +28,7 @@ namespace VELNENIX
             };
 
             // A new Image is made from the source because one view cannot sit in two layouts.
-            var stackView = new Image
+            var imageView = new Image
             {
                 Source = image.Source
             };
@@ -38,11 +38,11 @@ namespace VELNENIX
                 NavigationPage.SetTitleIcon(this, "transparent.png");
                 // On Android the image is turned a quarter turn, and a 30-unit spacer goes above
                 // it.
-                stackView.Rotation = 90.0;
+                imageView.Rotation = 90.0;
                 layout.Children.Add(new BoxView { HeightRequest = 30.0, Color = Colours.BackgroundColour});
             }
            
-            layout.Children.Add(stackView);
+            layout.Children.Add(imageView);
             Content = layout;
         }
     }
