@@ -28,7 +28,7 @@ namespace ElmeVik.ApiService
 
             // Split always returns at least one element, so "2" gives ["2"] and "2.5.1" gives
             // ["2","5","1"].
-            var numbs = version.Split(Convert.ToChar("."));
+            var numbs = version.Split('.');
             if (numbs.Length < 1)
             {
                 return 0;
@@ -53,7 +53,7 @@ namespace ElmeVik.ApiService
                 return 0;
             }
 
-            var numbs = version.Split(Convert.ToChar("."));
+            var numbs = version.Split('.');
             // A version with no dot, such as "2", has no minor part, so it gives 0.
             if (numbs.Length < 2)
             {

@@ -94,8 +94,6 @@ namespace VELNENIX
 
 					Xamarin.Insights.Identify(this.Account.Email, properties);
 
-					string id = Keys.DeviceToken;
-
 					result = true;
 
 				}
@@ -180,9 +178,7 @@ namespace VELNENIX
 
 				if (!string.IsNullOrEmpty (authenticationToken)) {
 					SaveAuthenticationToken (authenticationToken);
-					var account1 = await GetAccount ();
-
-					this.Account = account1;
+					this.Account = await GetAccount ();
 
 					this.Account.Password = account.Password;
 
@@ -306,8 +302,7 @@ namespace VELNENIX
 			
 			try
 			{
-				var response = await service.ApplyBonus(bonusType);
-				result = response;
+				result = await service.ApplyBonus(bonusType);
 			}
 			catch (Exception e)
 			{
@@ -324,13 +319,13 @@ namespace VELNENIX
 			Account account = null;
 
 			try {
-				var accountWebService = await service.GetAccount ();
+				var serverAccount = await service.GetAccount ();
 
-				if (accountWebService != null) {
+				if (serverAccount != null) {
 					account = new Account ();
-					account.Email = accountWebService.Email;
-					account.FullName = accountWebService.FullName;
-					account.Password = accountWebService.Password;
+					account.Email = serverAccount.Email;
+					account.FullName = serverAccount.FullName;
+					account.Password = serverAccount.Password;
 
 				}
 			} catch (Exception e) {

@@ -80,7 +80,7 @@ namespace VELNENIX
 
 				return data;
 			}
-			else if ((int)response.StatusCode == 401)
+			else if (response.StatusCode == HttpStatusCode.Unauthorized)
 			{
 				return true;
 			}

@@ -251,7 +251,7 @@ namespace VELNENIX
             if (RateValue == 0) { return Strings.NoValueRating; }
             if (HadProblem == true && string.IsNullOrEmpty(ProblemDescription)) { return Strings.BlankProblemDescription; }
             if (string.IsNullOrEmpty(DisplayName)) { return Strings.BlankDisplayName; }
-            if (string.IsNullOrEmpty(Title)) { return Strings.BlankTItle; }
+            if (string.IsNullOrEmpty(Title)) { return Strings.BlankTitle; }
             if (string.IsNullOrEmpty(Description)) { return Strings.BlankDescription; }
             // Counts spaces, not words. "a b c" splits into 3 pieces, so the count is 2. A text of
             // 101 single-spaced words gives 100 and passes, while 102 words fails. Each extra

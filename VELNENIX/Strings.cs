@@ -136,10 +136,7 @@ namespace VELNENIX
         public static readonly string NoValueRating = "Blank Value for Money Rating";
         public static readonly string BlankProblemDescription = "Blank Problem Description";
         public static readonly string BlankDisplayName = "Blank Display Name";
-        /// <summary>
-        /// The field name has an odd capital I; callers must use it as written.
-        /// </summary>
-        public static readonly string BlankTItle = "Blank Title";
+        public static readonly string BlankTitle = "Blank Title";
         public static readonly string BlankDescription = "Blank Description";
         /// <summary>
         /// The limit is counted in words, not characters; keep this text in step with whatever
