@@ -39,8 +39,6 @@ namespace VELNENIX
     /// </summary>
     private string IsValid()
     {
-      string message = string.Empty;
-
       if (string.IsNullOrEmpty(NewPassword))
         return Strings.BlankPassword;
       else if (NewPassword.Length <= 4 || NewPassword.Length >= 64)
@@ -48,7 +46,7 @@ namespace VELNENIX
       else if (NewPassword != ConfirmPassword)
         return Strings.InvalidConfirmPassword;
 
-      return message;
+      return string.Empty;
     }
 
     public async Task<bool> ExecutableSavePasswordUserCommand()

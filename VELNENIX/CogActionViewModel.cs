@@ -82,8 +82,7 @@ namespace VELNENIX
 
     private async Task<bool> LogOut()
     {
-      bool response = await accService.LogOut();
-      return response;
+      return await accService.LogOut();
     }
   }
 }

@@ -91,8 +91,7 @@ namespace VELNENIX
 
     private async Task<bool> FetchCurrentOrders()
     {
-      bool response = await orderService.GetCurrentOrders();
-      return response;
+      return await orderService.GetCurrentOrders();
     }
 
     #endregion

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Xamarin.Forms;
 
 namespace VELNENIX
@@ -10,16 +9,10 @@ namespace VELNENIX
 	{
         public MenuListView()
 		{
-			List<MenuItem> data = new MenuListData();
-			ItemsSource = data;
+			ItemsSource = new MenuListData();
 
             // Transparent so the menu page's own background shows through the rows.
             BackgroundColor = Color.Transparent;
-
-            DataTemplate cell = new DataTemplate(typeof(VELNENIXImageCell));
-            cell.SetBinding(ImageCell.TextProperty, "Title");
-            cell.SetBinding(ImageCell.ImageSourceProperty, "IconSource");
-			cell.SetBinding(ImageCell.TextColorProperty, "TextColor");
 
             ItemTemplate = new DataTemplate(typeof(CustomCell));
 		}

@@ -197,7 +197,7 @@ namespace VELNENIX
 				// own journey.
 				rateBtn.Clicked += (sender, e) => 
 				{
-					OnLabelClicked(order.JourneyId);
+					OnRateButtonClicked(order.JourneyId);
 				};
 
 				reviewStackLayout.Children.Add(rateBtn);
@@ -217,7 +217,7 @@ namespace VELNENIX
 			return layout;
 		}
 
-		void OnLabelClicked (int journeyId)
+		void OnRateButtonClicked (int journeyId)
 		{
 			Navigation.PushAsync (new RateUsPage (journeyId, false));
 		}

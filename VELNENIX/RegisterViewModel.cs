@@ -78,8 +78,6 @@ namespace VELNENIX
         /// </summary>
         private string IsValid()
         {
-            var result = string.Empty;
-
             if (string.IsNullOrEmpty(FullName))
                 return Strings.BlankFullName;
 
@@ -108,7 +106,7 @@ namespace VELNENIX
             if (ReasonForUsingUsID == 0)
                 return Strings.InvalidReasonForUsing;
 
-            return result;
+            return string.Empty;
         }
         
 

@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+
+namespace VELNENIX
+{
+    public class BaseUrlWebView : WebView
+    {
+        public BaseUrlWebView()
+            : base()
+        {
+
+        }
+    }
+}
